@@ -1,0 +1,16 @@
+using Utilities.SPForm;
+
+namespace QRMobile.Helpers
+{
+    public class NativeEditorContext
+    {
+        public bool IsMultiline { get; set; }
+
+        public FormField Field
+        {
+            get;
+
+            set;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace QRMobile.CustomControls
+{
+    public enum CustomIdType
+    {
+        None, Username, Password, LoginButton
+    }
+}

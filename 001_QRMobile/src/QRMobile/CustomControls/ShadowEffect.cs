@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+namespace QRMobile.CustomControls
+{
+    public class ShadowEffect : RoutingEffect
+    {
+        public ShadowEffect() : base("Infrastructure.ShadowEffect")
+        {
+            
+        }
+    }
+}

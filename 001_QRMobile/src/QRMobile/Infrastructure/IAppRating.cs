@@ -1,0 +1,7 @@
+namespace QRMobile.Infrastructure
+{
+    public interface IAppRating
+    {
+		void RateApp();
+    }
+}

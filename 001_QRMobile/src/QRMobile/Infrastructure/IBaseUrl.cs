@@ -1,0 +1,7 @@
+namespace QRMobile.Infrastructure
+{
+    public interface IBaseUrl
+    {
+        string GetPath(string path);
+    }
+}

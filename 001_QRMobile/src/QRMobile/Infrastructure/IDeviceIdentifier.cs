@@ -1,0 +1,8 @@
+namespace QRMobile.Infrastructure
+{
+    public interface IDeviceIdentifier
+    {
+		string GetDeviceId();
+		string GetAppVersion();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace QRMobile.Infrastructure
+{
+    internal interface IEntityListDelegates
+    {
+		event Action OnDataLoaded;
+    }
+}

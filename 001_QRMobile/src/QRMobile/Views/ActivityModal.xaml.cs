@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace QRMobile.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ActivityModal : ContentPage
+    {
+        public ActivityModal()
+        {
+            InitializeComponent();
+        }
+    }
+}

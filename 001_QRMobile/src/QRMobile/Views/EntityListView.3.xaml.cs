@@ -1,0 +1,11 @@
+using QRMobile.Infrastructure;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace QRMobile.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class EntityListView : ContentView, IEntityListDelegates
+    {
+	}
+}

@@ -1,0 +1,10 @@
+using OMTypes;
+namespace QRMobile.Views
+{
+    public class SearchPage : EntityListPage
+    {
+        public SearchPage()
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using QRMobile.ViewModels;
+using Taltevo.CommonTypes;
+using Taltevo.QRClient;
+using Taltevo.QRCommand;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+namespace QRMobile.Views
+{
+    public class FormsStorePage : ItemsStorePage
+    {
+        public FormsStorePage() : base()
+        {
+            CurrentAT = ArticleType.Forms;
+        }
+    }
+}

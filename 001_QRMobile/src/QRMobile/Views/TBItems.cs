@@ -1,0 +1,7 @@
+namespace QRMobile.Views
+{
+    public enum TBItems
+    {
+		Home, Account, Settings, Print, Download
+    }
+}

@@ -1,0 +1,10 @@
+using System.Net.Http.Headers;
+
+using QRModels.Infrastructure;
+
+namespace ObvoRio.Services
+{
+    public class ItemsService
+    {
+    }
+}
