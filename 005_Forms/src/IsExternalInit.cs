@@ -1,4 +1,4 @@
 namespace System.Runtime.CompilerServices
 {
-    public class IsExternalInit {}
+internal class IsExternalInit {}
 }

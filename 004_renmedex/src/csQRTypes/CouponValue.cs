@@ -1,5 +1,5 @@
 using OMTypes;
-using Taltevo.CommonTypes.BusinessAssets;
+using Taltevo.CommonTypes;
 using Types;
 using System.Runtime.Serialization;
 using System.ComponentModel.DataAnnotations;

@@ -1,7 +1,7 @@
 namespace Types
 {
 	using System.Runtime.Serialization;
-	using OMTypes = Taltevo.CommonTypes;
+	using OMTypes = global::OMTypes;
 
 	public interface IContentCache
 	{

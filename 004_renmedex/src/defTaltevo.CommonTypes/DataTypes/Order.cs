@@ -1,5 +1,5 @@
 using OMTypes;
-using Taltevo.CommonTypes.BusinessAssets;
+using Taltevo.CommonTypes;
 using System.Runtime.Serialization;
 
 namespace Taltevo.CommonTypes.DataTypes

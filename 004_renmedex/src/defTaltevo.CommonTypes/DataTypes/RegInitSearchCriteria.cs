@@ -1,7 +1,7 @@
 using System;
 
 using OMTypes;
-using Taltevo.CommonTypes.BusinessAssets;
+using Taltevo.CommonTypes;
 using Types;
 
 namespace Taltevo.CommonTypes.DataTypes

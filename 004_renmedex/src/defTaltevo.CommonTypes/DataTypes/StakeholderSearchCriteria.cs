@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using OMTypes;
-using Taltevo.CommonTypes.BusinessAssets;
+using Taltevo.CommonTypes;
 using Types;
 using System.Runtime.Serialization;
 using System.ComponentModel.DataAnnotations;

@@ -1,4 +1,4 @@
-using Taltevo.Common;
+using Taltevo.CommonTypes;
 using System;
 using System.Runtime.Serialization;
 

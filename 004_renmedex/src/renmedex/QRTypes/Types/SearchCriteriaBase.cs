@@ -1,5 +1,6 @@
 using System.Runtime.Serialization;
 using Taltevo.CommonTypes.Types;
+using Types;
 
 
 namespace Taltevo.CommonTypes

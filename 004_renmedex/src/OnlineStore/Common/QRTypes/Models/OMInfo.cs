@@ -1,4 +1,4 @@
-using Taltevo.CommonTypes.OMTypes;
+using OMTypes;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;

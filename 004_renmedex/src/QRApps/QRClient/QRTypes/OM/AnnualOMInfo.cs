@@ -1,4 +1,4 @@
-using Taltevo.Common;
+using Taltevo.CommonTypes;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
 

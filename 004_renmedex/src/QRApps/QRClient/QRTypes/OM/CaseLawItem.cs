@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
-using Taltevo.Common;
+using Taltevo.CommonTypes;
 
 namespace OMTypes
 {

@@ -1,5 +1,5 @@
 using System;
-using Taltevo.Common;
+using Taltevo.CommonTypes;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
