@@ -49,9 +49,22 @@ namespace QRModels.ViewModels
 
         public QREnvironment()
         {
-            WebBaseUrl = "https://www.swamypublishers.example/api/";
-            AdminBaseUrl = "https://admin.swamypublishers.example/api/";
-            ProdBaseUrl = "https://api.swamypublishers.example/api/enews/";
+            WebBaseUrl = Rebase("https://www.swamypublishers.example/api/");
+            AdminBaseUrl = Rebase("https://admin.swamypublishers.example/api/");
+            ProdBaseUrl = Rebase("https://api.swamypublishers.example/api/enews/");
+        }
+
+        /// <summary>
+        /// The setting QR_SERVER_URL (e.g. http://127.0.0.1:5080/): when set, a backend URL keeps its
+        /// path and takes the setting's scheme, host and port; unset, the written URL stands.
+        /// </summary>
+        public static string Rebase(string url)
+        {
+            var server = System.Environment.GetEnvironmentVariable("QR_SERVER_URL");
+            if (string.IsNullOrWhiteSpace(server)) return url;
+            var target = new System.Uri(server);
+            var source = new System.Uri(url);
+            return new System.UriBuilder(source) { Scheme = target.Scheme, Host = target.Host, Port = target.Port }.Uri.AbsoluteUri;
         }
     }
 }

@@ -21,7 +21,7 @@ namespace QRModels.Interfaces
 		Task<IList<ContentMeta>> GetBookmarked();
 		Task<bool> Unbookmark(IContent content);
 		bool IsCached(IContent vm);
-		Task<(byte[] data, bool isSet)> GetContent(IContent vm, ObvoRio.Infrastructure.StreamFormat format = ObvoRio.Infrastructure.StreamFormat.PDF);
+		Task<(byte[] data, bool encrypted)> GetContent(IContent vm, ObvoRio.Infrastructure.StreamFormat format = ObvoRio.Infrastructure.StreamFormat.PDF);
 		Task StoreContent(IContent contentVM, byte[] data, bool encrypted = true);
 		Task ClearEBookBuilds();
 		Task<string> GetPassPhrase(string uid);

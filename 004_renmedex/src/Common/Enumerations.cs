@@ -153,6 +153,13 @@ namespace Taltevo.CommonTypes
         [EnumMember]
         [Description("None")]
         None = 100,
+        // Other names the parts use
+        Post = BookPost,
+        HomeDelivery = Courier,
+        SoftCopy = Electronic,
+        PickUp = Direct,
+        StoreCollection = 102,
+        DispatchLater = 101
     }
 
     [Serializable]
@@ -286,6 +293,9 @@ namespace Taltevo.CommonTypes
         [EnumMember]
         [Description("(*.rtf) Rich Text Document")]
         RTF = 8,
+        // Other names the parts use
+        CloudBook = AYR,
+        SebPdf = 9
     }
 
     [Serializable]

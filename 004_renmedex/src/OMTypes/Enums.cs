@@ -68,7 +68,39 @@ namespace OMTypes
         Clarification = 8,
         [EnumMember]
         [Description("Cloudbooks")]
-        Cloudbooks = 10
+        Cloudbooks = 10,
+        // Other names the parts use for the same entities
+        All = Any,
+        CL = CaseLaw,
+        kCaseLaw = CaseLaw,
+        RF = ReadersForum,
+        Forum = ReadersForum,
+        RegionForum = ReadersForum,
+        Result = ReadersForum,
+        kReadersForum = ReadersForum,
+        OfficeMemorandum = OM,
+        kOM = OM,
+        RULE = Rule,
+        Rules = Rule,
+        kRule = Rule,
+        Cloudbook = Cloudbooks,
+        // Entities named by the parts and not listed above
+        [Description("Acts")]
+        Act = 11,
+        Article = 12,
+        Circular = 13,
+        CircularNotification = 14,
+        Content = 15,
+        [Description("GOI Decisions")]
+        GSR = 16,
+        ImportantFAQ = 17,
+        [Description("Notifications")]
+        Notification = 18,
+        OldModelQuestion = 19,
+        Patch = 20,
+        QRConsumerUpdate = 21,
+        Subject = 22,
+        Tweet = 23
     }
     [DataContract]
     public enum CaseType : byte
@@ -112,7 +144,43 @@ namespace OMTypes
         Illustration = 'I',
         [EnumMember]
         [Description("TBL")]
-        Table = 'T'
+        Table = 'T',
+        // Other names the parts use for the same rule types
+        Schedule = Schedules,
+        Form = Forms,
+        TABLE = Table,
+        SECTIONS = Sec,
+        // Rule types named by the parts and not listed above
+        [Description("ACT")]
+        Act = 'a',
+        [Description("ACTRULE")]
+        ActRule = 'b',
+        [Description("ACTDONE")]
+        ActDone = 'c',
+        [Description("ACTUPD")]
+        ActUpdate = 'd',
+        [Description("ACT1956")]
+        Act1956_57_58_66 = 'e',
+        [Description("SM")]
+        SM = 'm',
+        [Description("STD")]
+        Std = 's',
+        [Description("RC")]
+        RuleContent = 'r',
+        [Description("W13")]
+        Content_Write_W13 = 'w',
+        [Description("ALL")]
+        All = '*',
+        [Description("ANY")]
+        Any = '?',
+        Attachments = 'h',
+        Audit = 'u',
+        Calculator = 'k',
+        Image = 'g',
+        Recommend = 'n',
+        ShelfLife = 'l',
+        Slideshow = 'o',
+        ZipUnzip = 'z'
     }
 
     [DataContract]

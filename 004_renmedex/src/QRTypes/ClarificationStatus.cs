@@ -23,6 +23,10 @@ namespace QRTypes
         Answered = 4,
         [EnumMember]
         [Description("Assigned")]
-        AssignedForReply = 6
+        AssignedForReply = 6,
+        // Other names the parts use
+        SUBMITTED = PendingApproval,
+        ANSWERED = Answered,
+        TERMINATED = Rejected
     }
 }

@@ -45,6 +45,9 @@ namespace QRTypes
         public AddressInfo ShippingAddress { get; set; }
 
         [DataMember]
+        public System.Collections.Generic.IList<OrderLineItem> Items { get; set; }
+
+        [DataMember]
         public PaymentBill Receipt { get; set; }
 
         [DataMember]

@@ -126,13 +126,32 @@ namespace Taltevo.CommonTypes
     public class SubjectInfo
     {
         [DataMember]
-        public long ID { get; set; }
+        public short ID { get; set; }
 
         [DataMember]
         public string Name { get; set; }
 
         [DataMember]
         public string Code { get; set; }
+
+        [DataMember]
+        public string Abbr { get; set; }
+
+        [DataMember]
+        public Info Chapter { get; set; }
+
+        [DataMember]
+        public bool IsAct { get; set; }
+
+        [DataMember]
+        public bool IsRule { get; set; }
+
+        [DataMember]
+        public bool EnablePurchase { get; set; }
+
+        /// <summary>The subject's in-app purchases, as JSON.</summary>
+        [DataMember]
+        public string IAP { get; set; }
     }
 
     [DataContract]

@@ -27,7 +27,10 @@ namespace Taltevo.CommonTypes {
         [EnumMember]
         Authorizor = 10,
         [EnumMember]
-        Euphoria = 11
+        Euphoria = 11,
+        // Other names the parts use
+        BASIC = Basic,
+        TRIAL = Trial
     }
     [DataContract(Namespace = "https://www.books-publisher.example")]
     [Serializable]
@@ -169,7 +172,11 @@ namespace Taltevo.CommonTypes {
         [EnumMember]
         Consultation = 12,
         [EnumMember]
-        InAppConsumable = 14
+        InAppConsumable = 14,
+        // Other names the parts use
+        Books = Book,
+        Combo = BookCombo,
+        Software = 15
     }
 
     [DataContract(Namespace="http://www.books-publisher.example")]
@@ -296,7 +303,9 @@ namespace Taltevo.CommonTypes {
         Disabled = 6,
         [EnumMember]
         [Description("Early Application")]
-        Early = 7
+        Early = 7,
+        // Other names the parts use
+        Valid = Accepted
     }
 
     [DataContract]

@@ -11,7 +11,7 @@ namespace Taltevo.CommonTypes
         public string CouponCode { get; set; }
 
         [DataMember]
-        public bool IsValid { get; set; }
+        public CouponStatus Status { get; set; }
 
         [DataMember]
         public decimal Discount { get; set; }

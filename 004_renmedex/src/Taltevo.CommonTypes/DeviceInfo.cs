@@ -14,7 +14,13 @@ namespace Taltevo.CommonTypes
         public string Manufacturer { get; set; }
 
         [DataMember]
+        public string Name { get; set; }
+
+        [DataMember]
         public string Model { get; set; }
+
+        [DataMember]
+        public string AppVersion { get; set; }
 
         [DataMember]
         public string Platform { get; set; }

@@ -116,7 +116,7 @@ namespace Taltevo.CommonTypes
         public bool IsToBeReleased { get; set; }
 
         [DataMember]
-        public long? CurrentStock { get; set; }
+        public decimal CurrentStock { get; set; }
 
         [DataMember]
         public bool IsCompiled { get; set; }

@@ -18,6 +18,8 @@ namespace QRTypes
         [EnumMember]
         PDF = 4,
         [EnumMember]
-        RTF = 5
+        RTF = 5,
+        // Other names the parts use
+        HTML = Html
     }
 }

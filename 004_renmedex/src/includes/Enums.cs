@@ -115,8 +115,13 @@ namespace Taltevo.CommonTypes
 
 		[EnumMember]
 		[Description("Pending Dealer Confirmation")]
-		PendingDealerConfirmation = 12
-	}
+		PendingDealerConfirmation = 12,
+        // Other names the parts use
+        ReadyForDispatch = PendingDispatch,
+        Delivered = 13,
+        Completed = 14,
+        Closed = 15
+    }
 
 	[Serializable]
 	[DataContract(Namespace = "http://www.ordersvc.example")]
@@ -200,8 +205,10 @@ namespace Taltevo.CommonTypes
 
 		[EnumMember]
 		[Description("Razor Pay")]
-		RazorPay = 21
-	}
+		RazorPay = 21,
+        // Other names the parts use
+        Offline = Other
+    }
 
 	[Serializable]
 	[DataContract(Namespace = "http://www.ordersvc.example")]

@@ -148,7 +148,7 @@ namespace ObvoRio.ViewModels
             get;
         }
 
-        public async Task<(string Url, long PID, bool IgnoreCache)> GetContent(ContentAction action)
+        public async Task<(string Content, long PID, bool PushMemory)> GetContent(ContentAction action)
         {
             CheckAccess(action);
             var pid = PID;

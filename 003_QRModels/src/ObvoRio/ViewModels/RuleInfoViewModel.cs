@@ -232,7 +232,7 @@ namespace ObvoRio.ViewModels
             OnPropertyChanged(nameof(HasGOI));
         }
 
-        public async Task<(string Url, long PID, bool IgnoreCache)> GetContent(ContentAction action = ContentAction.View)
+        public async Task<(string Content, long PID, bool PushMemory)> GetContent(ContentAction action = ContentAction.View)
         {
             CheckAccess(action);
             await GetVersions();

@@ -30,7 +30,7 @@ namespace QRModels.Helpers
             return Protection.OpenSSLEncrypt(plainText, passphrase, key, IV);
         }
 
-        public (string ciphertext,  byte[] key,  byte[] IV) SSLEncrypt2(string plainText, string passphrase)
+        public (string cipherText, byte[] salt, byte[] iv) SSLEncrypt2(string plainText, string passphrase)
         {
             return Protection.OpenSSLEncrypt2(plainText, passphrase);
         }

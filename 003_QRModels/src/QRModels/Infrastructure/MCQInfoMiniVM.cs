@@ -111,7 +111,7 @@ namespace QRModels.Infrastructure
                     var doc = new HtmlAgilityPack.HtmlDocument();
                     doc.LoadHtml(Model.RefHtml ?? "<div><i>Reference not available</i></div>");
 
-                    doc.RefactorAnchorTags();
+                    ContentProcessor.RefactorAnchorTags(doc);
 
                     _reference = doc.DocumentNode.OuterHtml;
                 }
@@ -130,7 +130,7 @@ namespace QRModels.Infrastructure
                     var doc = new HtmlAgilityPack.HtmlDocument();
                     doc.LoadHtml(Model.Explanation ?? "<div><i>Explanation not available</i></div>");
 
-                    doc.RefactorAnchorTags();
+                    ContentProcessor.RefactorAnchorTags(doc);
 
                     _explanation = doc.DocumentNode.OuterHtml;
                 }

@@ -10,7 +10,7 @@ using Taltevo.CommonTypes.DataTypes;
 using QRModels.ViewModels;
 using QRModels.Infrastructure;
 using ObvoRio.ViewModels;
-using ObvoRio.Infrastructure.LicenseManager;
+using static ObvoRio.Infrastructure.LicenseManager;
 using CalroVex.Models;
 using Taltevo.BaseClasses.Models;
 using Hydra.Library.Extensions;

@@ -83,7 +83,7 @@ namespace ObvoRio.Infrastructure
             await AsyncInvoke(OnLicenceValidated, licence);
         }
 
-        internal async Task Fire_InvalidLicence(Exception ex, LicenseManager.License licence)
+        internal async Task Fire_InvalidLicence(Exception ex, LicenseManager.License licence = null)
         {
             await AsyncInvoke(OnInvalidLicence, ex, licence);
         }

@@ -226,6 +226,11 @@ namespace Utilities
 			}			
 		}
 		
+		public static bool IsBetween(this DateTime date, DateTime startDate, DateTime endDate)
+		{
+			return date >= startDate && date <= endDate;
+		}
+
 		public static bool IsWithinRange(this DateTime date, DateTime startDate, DateTime endDate)
 		{
 			return date >= startDate.Date && date <= endDate.EndOfTheDay();

@@ -48,6 +48,9 @@ namespace ObvoRio.Infrastructure
         public bool IsGovernment { get { return _isGovt; } set { SetProperty(ref _isGovt, value); } }
         public bool FulfilledByTaltevo { get { return _fbs; } set { SetProperty(ref _fbs, value); } }
         public DispatchMode? PreferredDispatchMode { get; set; }
+        public string AddressLine1 { get; set; }
+        public string AddressLine2 { get; set; }
+        public string Pin { get; set; }
 
 
         public AddressInfo DefaultAddress { get { return _defaultAddr; }

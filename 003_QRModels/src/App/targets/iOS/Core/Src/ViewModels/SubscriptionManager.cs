@@ -1,7 +1,7 @@
 using QRModels.Infrastructure;
 using QRModels.Services;
 using ObvoRio.Infrastructure;
-using ObvoRio.Infrastructure.LicenseManager;
+using static ObvoRio.Infrastructure.LicenseManager;
 using ObvoRio.ViewModels;
 using Taltevo.CommonTypes;
 using System;

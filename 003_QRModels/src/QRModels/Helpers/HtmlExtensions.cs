@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using HtmlAgilityPack;
+
+namespace Utilities
+{
+    public static class HtmlExtensions
+    {
+        public static IEnumerable<HtmlNode> Children(this HtmlNode node) => node.ChildNodes;
+    }
+}
+
+namespace Utils
+{
+    public static class EnumUtils
+    {
+        public static string Enum2Description(Enum value) => Utilities.EnumExtensions.Enum2Description(value);
+    }
+}
