@@ -73,7 +73,7 @@ namespace Xamarin.Forms
         public static readonly BindableProperty BindingContextProperty = BindableProperty.Create(nameof(BindingContext), typeof(object), typeof(BindableObject), null,
             propertyChanged: (b, o, n) => b.BindingContextChangedInternal());
 
-        sealed class Slot { public object Value; public bool IsSet; public BindingExpression Binding; public string DynamicKey; }
+        sealed class Slot { public object Value; public bool IsSet, FromStyle; public BindingExpression Binding; public string DynamicKey; }
         readonly Dictionary<BindableProperty, Slot> slots = new Dictionary<BindableProperty, Slot>();
         bool contextInherited;
 
@@ -110,10 +110,16 @@ namespace Xamarin.Forms
         public void SetValue(BindableProperty property, object value)
         {
             if (property.IsReadOnly) throw new InvalidOperationException($"{property} is read-only");
+            var slot = GetSlot(property, false);
+            if (slot != null) slot.FromStyle = false;
             SetValueCore(property, value, false);
         }
         public void SetValue(BindablePropertyKey key, object value) => SetValueCore(key.BindableProperty, value, false);
         protected void SetValueCore(BindableProperty property, object value) => SetValueCore(property, value, false);
+
+        /// <summary>True when the property has its own value or binding (which a style must not override).</summary>
+        internal bool IsLocallySet(BindableProperty p) { var s = GetSlot(p, false); return s != null && !s.FromStyle && (s.IsSet && p.DefaultCreator == null || s.Binding != null || s.DynamicKey != null); }
+        internal void MarkFromStyle(BindableProperty p) => GetSlot(p, true).FromStyle = true;
 
         internal void SetValueCore(BindableProperty property, object value, bool fromBinding)
         {
@@ -146,6 +152,7 @@ namespace Xamarin.Forms
         {
             if (binding == null) throw new ArgumentNullException(nameof(binding));
             var s = GetSlot(targetProperty, true);
+            s.FromStyle = false;
             s.Binding?.Detach();
             s.Binding = new BindingExpression(this, targetProperty, binding);
             s.Binding.Apply(BindingContext);

@@ -110,7 +110,7 @@ namespace Xamarin.Forms
 
         internal static void ApplyResourceValue(BindableObject target, BindableProperty p, object v)
         {
-            try { target.SetValue(p, v); } catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is InvalidCastException) { }
+            try { target.SetValueCore(p, v, false); } catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is InvalidCastException) { }
         }
 
         /// <summary>Re-reads the dynamic resources and the implicit style of this element and its subtree.</summary>
@@ -297,15 +297,23 @@ namespace Xamarin.Forms
         protected virtual void OnDetachingFrom(T bindable) { }
     }
 
+    [ContentProperty(nameof(Value))]
     public sealed class Setter
     {
         public BindableProperty Property { get; set; }
         public object Value { get; set; }
         public string TargetName { get; set; }
 
-        internal void Apply(BindableObject target)
+        internal void Apply(BindableObject target, bool force = false)
         {
             if (Property == null) return;
+            if (!force && target.IsLocallySet(Property)) return; // local values win over style values
+            ApplyValue(target);
+            if (!force) target.MarkFromStyle(Property);
+        }
+
+        void ApplyValue(BindableObject target)
+        {
             if (Value is BindingBase b) target.SetBinding(Property, b);
             else if (Value is DynamicResource d && target is Element e) e.SetDynamicResource(Property, d.Key);
             else Element.ApplyResourceValue(target, Property, Value);
@@ -379,7 +387,7 @@ namespace Xamarin.Forms
                     saved.Remove(target);
                 }
             }
-            if (active) foreach (var s in Setters) s.Apply(target);
+            if (active) foreach (var s in Setters) s.Apply(target, true);
             foreach (var a in active ? EnterActions : ExitActions) a.DoInvoke(target);
         }
     }
@@ -482,7 +490,7 @@ namespace Xamarin.Forms
         {
             var state = GetVisualStateGroups(visualElement)?.SelectMany(g => g.States).FirstOrDefault(s => s.Name == name);
             if (state == null) return false;
-            foreach (var s in state.Setters) s.Apply(visualElement);
+            foreach (var s in state.Setters) s.Apply(visualElement, true);
             return true;
         }
     }
@@ -508,7 +516,13 @@ namespace Xamarin.Forms
         void Raise(object s, EventArgs e) => Changed?.Invoke(this, EventArgs.Empty);
 
         public ICollection<ResourceDictionary> MergedDictionaries => merged;
-        public Type MergedWith { get; set; }
+        Type mergedWith;
+        /// <summary>A dictionary type whose instance is merged in (MergedWith="themes:LightTheme").</summary>
+        public Type MergedWith
+        {
+            get => mergedWith;
+            set { mergedWith = value; if (value != null) merged.Add((ResourceDictionary)Activator.CreateInstance(value)); }
+        }
         public Uri Source { get; set; }
 
         public object this[string key]

@@ -161,7 +161,14 @@ namespace Xamarin.Forms
         public IReadOnlyList<Page> Stack_ => Stack;
         internal ShellContent Current => CurrentItem ?? Items.FirstOrDefault();
         internal Page ShownPage => Stack.LastOrDefault() ?? Current?.Page;
-        public static implicit operator ShellSection(ShellContent content) { var s = new ShellSection { Route = "D_FAULT_ShellSection" + content.Route }; s.Items.Add(content); return s; }
+        public static implicit operator ShellSection(ShellContent content)
+        {
+            var s = new ShellSection { Route = "D_FAULT_ShellSection" + content.Route };
+            s.Items.Add(content);
+            s.SetBinding(TitleProperty, new Binding(nameof(Title), source: content));
+            s.SetBinding(IconProperty, new Binding(nameof(Icon), source: content));
+            return s;
+        }
         public static implicit operator ShellSection(TemplatedPage page) => (ShellContent)page;
         public static implicit operator ShellSection(ContentPage page) => (ShellContent)page;
     }
@@ -175,7 +182,14 @@ namespace Xamarin.Forms
         public IList<ShellSection> Items { get; }
         public ShellSection CurrentItem { get; set; }
         internal ShellSection Current => CurrentItem ?? Items.FirstOrDefault();
-        public static implicit operator ShellItem(ShellSection section) { var i = new ShellItem { Route = "D_FAULT_ShellItem" + section.Route }; i.Items.Add(section); return i; }
+        public static implicit operator ShellItem(ShellSection section)
+        {
+            var i = new ShellItem { Route = "D_FAULT_ShellItem" + section.Route };
+            i.Items.Add(section);
+            i.SetBinding(TitleProperty, new Binding(nameof(Title), source: section));
+            i.SetBinding(IconProperty, new Binding(nameof(Icon), source: section));
+            return i;
+        }
         public static implicit operator ShellItem(ShellContent content) => (ShellSection)content;
         public static implicit operator ShellItem(TemplatedPage page) => (ShellSection)(ShellContent)page;
         public static implicit operator ShellItem(ContentPage page) => (ShellSection)(ShellContent)page;

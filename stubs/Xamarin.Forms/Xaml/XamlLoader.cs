@@ -501,7 +501,11 @@ namespace Xamarin.Forms.Xaml
             var dot = raw.LastIndexOf('.');
             if (dot > 0)
             {
-                var owner = ResolveTypeName(raw.Substring(0, dot), el);
+                var ownerName = raw.Substring(0, dot);
+                var i = ownerName.IndexOf(':');
+                var ns = i < 0 ? el.GetDefaultNamespace() : el.GetNamespaceOfPrefix(ownerName.Substring(0, i));
+                var owner = ns == null || IsX(ns) ? null : FindType(ns, i < 0 ? ownerName : ownerName.Substring(i + 1));
+                if (owner == null) { Skip(el, raw); return null; } // an attached property of a type with no stand-in: skipped like other attributes
                 return FindBindableProperty(owner, raw.Substring(dot + 1));
             }
             var target = targetTypes.LastOrDefault(t => t != typeof(Setter)) ?? typeof(VisualElement);
@@ -697,6 +701,11 @@ namespace Xamarin.Forms.Xaml
         {
             var p = new MarkupParser(text);
             var (name, positional, named) = p.Parse();
+            T As<T>(string key) where T : class
+            {
+                var v = V(S(key));
+                return v == null || v is T ? (T)v : throw Error(el, $"{key} of {name} is a {v.GetType().Name}, not a {typeof(T).Name}");
+            }
             object V(string v) => v != null && v.StartsWith("{") && !v.StartsWith("{}") && v.Length > 1 && !char.IsDigit(v[1]) ? EvalMarkup(v, el, target, targetProperty) : v?.StartsWith("{}") == true ? v.Substring(2) : v;
             string S(string key) => named.TryGetValue(key, out var v) ? v : null;
             var prefixIdx = name.IndexOf(':');
@@ -724,7 +733,7 @@ namespace Xamarin.Forms.Xaml
                         {
                             var b = new Binding(positional ?? S("Path") ?? ".");
                             if (S("Mode") != null) b.Mode = (BindingMode)Enum.Parse(typeof(BindingMode), S("Mode"));
-                            if (S("Converter") != null) b.Converter = (IValueConverter)V(S("Converter"));
+                            if (S("Converter") != null) b.Converter = As<IValueConverter>("Converter");
                             if (S("ConverterParameter") != null) b.ConverterParameter = V(S("ConverterParameter"));
                             if (S("StringFormat") != null) b.StringFormat = (string)V(S("StringFormat"));
                             if (S("Source") != null) b.Source = V(S("Source"));
@@ -736,7 +745,7 @@ namespace Xamarin.Forms.Xaml
                     case "TemplateBinding":
                         {
                             var b = new TemplateBinding(positional ?? S("Path"));
-                            if (S("Converter") != null) b.Converter = (IValueConverter)V(S("Converter"));
+                            if (S("Converter") != null) b.Converter = As<IValueConverter>("Converter");
                             if (S("ConverterParameter") != null) b.ConverterParameter = V(S("ConverterParameter"));
                             if (S("StringFormat") != null) b.StringFormat = (string)V(S("StringFormat"));
                             return b;
