@@ -10,7 +10,7 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using QRMobile.Views.SettingsPage;
+using static QRMobile.Views.SettingsPage;
 
 namespace QRMobile
 {

@@ -1,5 +1,6 @@
 using QRMobile.Views;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 namespace QRMobile
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

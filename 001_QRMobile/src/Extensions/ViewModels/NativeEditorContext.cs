@@ -1,4 +1,4 @@
-using Utilities.SPForm;
+using static Utilities.SPForm;
 
 namespace QRMobile.Helpers
 {

@@ -7,6 +7,7 @@ using QRCore.Constants;
 using QRMobile.Sqlite;
 using QRMobile.ViewModels;
 using Taltevo.CommonTypes;
+using Taltevo.CommonTypes.Types;
 using Serilog;
 using QRModels;
 using Xamarin.Forms;

@@ -4,7 +4,7 @@ using System;
 using System.Linq;
 using Telerik.XamarinForms.Input;
 using Telerik.XamarinForms.Input.DataForm;
-using Utilities.SPForm;
+using static Utilities.SPForm;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -6,7 +6,6 @@ using QRUtilities.AI;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static QRTypes.Enums.ValidationEnums;
 using QRMobile.Helpers;
 using Telerik.XamarinForms.DataControls.ListView;
 using Telerik.XamarinForms.Input;

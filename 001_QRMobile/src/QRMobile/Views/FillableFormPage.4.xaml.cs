@@ -9,7 +9,6 @@ using Xamarin.CommunityToolkit.Extensions;
 using PopupPage = Rg.Plugins.Popup.Pages.PopupPage;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using PropertyPopupMessage = QRMobile.Popups.PropertyPopupMessage;
 using Telerik.XamarinForms.PdfViewer;
 using Telerik.XamarinForms.DataControls.ListView;
 using Telerik.XamarinForms.Primitives;

@@ -7,7 +7,7 @@ using System.Linq;
 using Telerik.XamarinForms.DataControls.ListView;
 using Telerik.XamarinForms.Input;
 using Utilities;
-using Utilities.SPForm;
+using static Utilities.SPForm;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

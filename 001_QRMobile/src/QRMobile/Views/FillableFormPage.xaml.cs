@@ -2,6 +2,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using QRMobile.ViewModels;
+using QRModels.ViewModels;
 using QRMobile.Helpers;
 using Telerik.XamarinForms.Input;
 using Telerik.XamarinForms.Input.DataForm;

@@ -13,7 +13,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using QRModels.ViewModels.Infrastructure;
-using static QRMobile.ViewModels.QRFViewModel;
 using ObvoRio.ViewModels.Infrastructure;
 using QRModels.Infrastructure;
 using OMTypes;

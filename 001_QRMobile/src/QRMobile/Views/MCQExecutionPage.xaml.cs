@@ -19,6 +19,13 @@ namespace QRMobile.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MCQExecutionPage : ContentPageBase
     {
+        /// <summary>Learn shows the answers; Quiz scores them.</summary>
+        public enum Mode
+        {
+            Learn,
+            Quiz
+        }
+
         private IList<MCQInfoMiniVM> Questions { get; set; }
 
         /// <summary>

@@ -14,7 +14,6 @@ using Telerik.XamarinForms.Primitives;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static QRModels.ViewModels.EntityListViewModel;
 
 namespace QRMobile.Views
 {

@@ -16,7 +16,6 @@ using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BoolX = ObvoRio.Extensions.BoolX;
 
 namespace QRMobile.Views
 {

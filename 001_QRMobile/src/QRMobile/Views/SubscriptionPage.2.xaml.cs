@@ -9,8 +9,7 @@ using QRMobile.ViewModels;
 using ObvoRio.ViewModels;
 using ObvoRio.ViewModels.Bi;
 using ObvoRio.ViewModels.Orders;
-using ObvoRio.ViewModels.QR;
-using ObvoRio.ViewModels.QR.Lov;
+using static ObvoRio.ViewModels.QR;
 using Taltevo.CommonTypes;
 using Taltevo.CommonTypes.DataTypes;
 using Telerik.XamarinForms.Primitives;
@@ -35,7 +34,7 @@ public partial class SubscriptionPage : ContentPageBase
 
         public AppSubscription Subscription { get; set; }
 
-        public DataTypes.LicenceInfo MellelixLicence { get; set; }
+        public LicenceInfo MellelixLicence { get; set; }
 
         public bool IsMellelixSuiteLicence => MellelixLicence != null;
 

@@ -143,7 +143,7 @@ namespace QRModels.ViewModels
 		}
 	}
 
-	public class FillableFormViewModel : InfoViewModel<Taltevo.CommonTypes.FillableForm, FillableFormViewModel>
+	public class FillableFormViewModel : InfoViewModel<Taltevo.CommonTypes.Types.FillableForm, FillableFormViewModel>
     {
 		public Action<FillableFormViewModel> OnInitialized { get; set; }
 		public ICommand RefreshCommand { get; set; }
@@ -188,7 +188,7 @@ namespace QRModels.ViewModels
 			["emp.mobile"] = () => SessionManager.Instance.AccountInfo.Mobile,
 		};
 
-        public FillableFormViewModel(Taltevo.CommonTypes.FillableForm model) : base(model)
+        public FillableFormViewModel(Taltevo.CommonTypes.Types.FillableForm model) : base(model)
 		{
 			IsBusy = true;
 			ReadProfile();

@@ -26,7 +26,7 @@ namespace Hydra
                 throw new NotSupportedException($"E-book format {sebVersion} is not supported by this version of the app. Please update the app.");
         }
 
-        public SEB Decode(byte[] content, string passPhrase)
+        public SEB Decode(byte[] content, string passPhrase, Action<double> progress = null)
         {
             if (content == null || content.Length == 0) throw new InvalidDataException("The e-book is empty");
             var lineEnd = Array.IndexOf(content, (byte)'\n');
@@ -35,7 +35,9 @@ namespace Hydra
             CheckCompatibility(header.Version);
             var body = new byte[content.Length - lineEnd - 1];
             Buffer.BlockCopy(content, lineEnd + 1, body, 0, body.Length);
-            return new SEB { Header = header, ContentBytes = Protection.Decrypt(body, passPhrase), PassPhrase = passPhrase };
+            var seb = new SEB { Header = header, ContentBytes = Protection.Decrypt(body, passPhrase), PassPhrase = passPhrase };
+            progress?.Invoke(100);
+            return seb;
         }
     }
 }

@@ -1,7 +1,6 @@
 using ObvoRio.Infrastructure;
 using ObvoRio.ViewModels;
 using ObvoRio.ViewModels.Views.SubjectVM;
-using QR.Resources.Strings;
 using QRMobile.CustomControls;
 using QRMobile.MVVM;
 using QRMobile.MVVM.Infrastructure;

@@ -13,7 +13,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using StyleEnum = OMTypes.StyleEnum;
 
 namespace QRMobile.Views
 {

@@ -26,7 +26,7 @@ namespace ObvoRio.ViewModels
 
     /// <summary>
     /// Searches the backend by a criteria object, a page at a time (FetchCount items a page), or holds
-    /// a static list it was given. SearchCommand starts again from the first page; LoadMore adds the next.
+    /// a static list it was given. SearchCommand starts again from the first page (with the criteria it is given, if any); LoadMore adds the next.
     /// </summary>
     public abstract class SearchVM<TCriteria, TVM> : BaseViewModel, IContentSearchVM
         where TCriteria : class, new()
@@ -47,7 +47,11 @@ namespace ObvoRio.ViewModels
                 OnLoadMore = async () => { await LoadMore(); return Items; },
                 OnCanLoadMore = () => _hasMore && !IsStatic
             };
-            SearchCommand = new QRDelegateCommand(async o => await Search());
+            SearchCommand = new QRDelegateCommand(async o =>
+            {
+                if (o is TCriteria criteria) Criteria = criteria;
+                await Search();
+            });
         }
 
         public TCriteria Criteria { get; set; }
