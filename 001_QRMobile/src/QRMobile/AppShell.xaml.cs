@@ -122,6 +122,22 @@ namespace QRMobile
             }
         }
 
+        /// <summary>Asks for the OTP sent to the mobile number; the verified number, or empty if the user closed the page.</summary>
+        private async System.Threading.Tasks.Task<string> VerifyMobileAsync(string mobile)
+        {
+            var done = new System.Threading.Tasks.TaskCompletionSource<string>();
+            var page = new OTPEntryPage(mobile, 6)
+            {
+                OnOTPVerified = verified => done.TrySetResult(verified),
+                OnClosed = cancelled => done.TrySetResult(string.Empty)
+            };
+            await Navigation.PushModalAsync(page);
+            var result = await done.Task;
+            if (Navigation.ModalStack.Contains(page))
+                await Navigation.PopModalAsync();
+            return result;
+        }
+
         private async void btnAccount_Clicked(object sender, EventArgs e)
         {
             if (SessionManager.Instance.IsAuthenticated)

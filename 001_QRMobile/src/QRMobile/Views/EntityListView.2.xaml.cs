@@ -19,10 +19,6 @@ namespace QRMobile.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EntityListView : ContentView, IEntityListDelegates
     {
-		public EntityType? EType { get; set; }
-
-		public EntityType? EFilter { get; set; }
-
 		private static AlgoliaSearchVM algolia = new AlgoliaSearchVM();
 		public static readonly BindableProperty ETypeProperty =
 			BindableProperty.Create("EType", typeof(EntityType?), typeof(EntityListView), null, BindingMode.TwoWay, null,

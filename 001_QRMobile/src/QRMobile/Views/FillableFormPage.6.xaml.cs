@@ -9,11 +9,6 @@ namespace QRMobile.Views
   [XamlCompilation(XamlCompilationOptions.Compile)]
   public partial class FillableFormPage : ContentPageBase
   {
-    public FillableFormPage()
-    {
-      InitializeComponent();
-    }
-
     private sealed partial class DropdownFieldTemplate
     {
       internal object LoadDataTemplate()
