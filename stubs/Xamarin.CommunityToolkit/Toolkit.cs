@@ -165,3 +165,14 @@ namespace Xamarin.CommunityToolkit.Markup
         public static TLabel TextColor<TLabel>(this TLabel label, Color color) where TLabel : Label { label.TextColor = color; return label; }
     }
 }
+
+namespace Xamarin.CommunityToolkit.Helpers
+{
+    /// <summary>The toolkit's initializer; nothing to initialize on the console host.</summary>
+    public static class XCT
+    {
+        public static void Init()
+        {
+        }
+    }
+}

@@ -58,7 +58,9 @@ namespace Taltevo.CommonTypes
         [EnumMember]
         Watch = 5,
         [EnumMember]
-        Unknown = 6
+        Unknown = 6,
+        // Other names the parts use
+        Phone = Mobile
     }
     [Serializable]
     [DataContract(Namespace = "http://www.zenmeto.com")]

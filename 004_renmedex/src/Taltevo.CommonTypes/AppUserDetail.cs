@@ -175,5 +175,23 @@ namespace Taltevo.CommonTypes
 
         [DataMember]
         public int TotalValidActCount { get; set; }
+
+        [DataMember]
+        public int TotalScheduleCount { get; set; }
+
+        [DataMember]
+        public int TotalFormsCount { get; set; }
+
+        [DataMember]
+        public int TotalTablesCount { get; set; }
+
+        [DataMember]
+        public int TotalIllustrationCount { get; set; }
+
+        [DataMember]
+        public int TotalAppendixCount { get; set; }
+
+        [DataMember]
+        public int TotalAnnexureCount { get; set; }
     }
 }

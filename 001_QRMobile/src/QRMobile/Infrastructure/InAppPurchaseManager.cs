@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using ObvoRio.Infrastructure;
 using ObvoRio.ViewModels;
 using Plugin.InAppBilling;
+using ItemType = Plugin.InAppBilling.ItemType;
 using QRModels.ViewModels;
 using QRTypes;
 using Taltevo.CommonTypes;

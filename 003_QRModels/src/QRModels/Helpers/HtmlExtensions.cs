@@ -14,6 +14,8 @@ namespace Utils
 {
     public static class EnumUtils
     {
-        public static string Enum2Description(Enum value) => Utilities.EnumExtensions.Enum2Description(value);
+        public static string Enum2Description(object value) => Utilities.EnumUtils.Enum2Description(value);
+
+        public static string Enum2Description<T>(T value) => Utilities.EnumUtils.Enum2Description(value);
     }
 }

@@ -17,6 +17,9 @@ namespace ObvoRio.Services
         public async Task<SearchResult<ItemInfoSlim>> Search(ItemSearchCriteria2 criteria)
             => await PostAsync<ItemSearchCriteria2, SearchResult<ItemInfoSlim>>("Search", criteria);
 
+        public async Task<System.Collections.Generic.IList<System.Collections.Generic.IList<DownloadLink>>> GetDownloads(string group)
+            => await GetAsync<System.Collections.Generic.IList<System.Collections.Generic.IList<DownloadLink>>>("GetDownloads", ("group", group));
+
         public async Task<bool> RegisterNotifyStockAlarm(long itemID)
             => await GetAsync<bool>("RegisterNotifyStockAlarm", ("itemID", itemID));
     }

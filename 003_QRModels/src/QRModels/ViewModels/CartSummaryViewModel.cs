@@ -171,7 +171,7 @@ namespace QRModels.ViewModels
             Mobile = SessionManager.Instance.AccountInfo.Mobile;
         }
 
-        public async Task<(string,bool, SaleResult)> ProceedToPayment()
+        public async Task<(string ResponseString, bool RequiresProcessing, SaleResult Result)> ProceedToPayment()
         {
             try
             {

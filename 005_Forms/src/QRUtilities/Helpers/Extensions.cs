@@ -43,15 +43,15 @@ namespace Utilities
         }
     }
 
+    public static class EnumUtils
+    {
+        public static string Enum2Description(object value) => (value as Enum)?.Enum2Description() ?? string.Empty;
+
+        public static string Enum2Description<T>(T value) => Enum2Description((object)value);
+    }
+
     public static class MiscExtensions
     {
-        /// <summary>The innermost exception's message.</summary>
-        public static string ExtractMessage(this Exception ex)
-        {
-            while (ex.InnerException != null) ex = ex.InnerException;
-            return ex.Message;
-        }
-
         public static string ToCurrency(this decimal amount) => "₹ " + amount.ToString("N2", CultureInfo.GetCultureInfo("en-IN"));
 
         /// <summary>count distinct random indexes below max.</summary>
