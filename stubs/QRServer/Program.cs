@@ -1048,19 +1048,3 @@ class SessionData
     public UserDetail UserDetail { get; set; }
     public DeviceInfo DeviceInfo { get; set; }
 }
-
-class ContentUrlInfo
-{
-    public string Url { get; set; }
-    public IList<ForumItemDetail> Queries { get; set; }
-    public IList<GIDInfo> GIDs { get; set; }
-    public IList<RuleInfo> Versions { get; set; }
-}
-
-class DownloadRequestResult
-{
-    public bool Queued { get; set; }
-    public bool IAPPurchased { get; set; }
-    public string ErrorReason { get; set; }
-    public string IAPRef { get; set; }
-}

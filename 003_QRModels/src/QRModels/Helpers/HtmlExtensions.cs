@@ -9,13 +9,3 @@ namespace Utilities
         public static IEnumerable<HtmlNode> Children(this HtmlNode node) => node.ChildNodes;
     }
 }
-
-namespace Utils
-{
-    public static class EnumUtils
-    {
-        public static string Enum2Description(object value) => Utilities.EnumUtils.Enum2Description(value);
-
-        public static string Enum2Description<T>(T value) => Utilities.EnumUtils.Enum2Description(value);
-    }
-}

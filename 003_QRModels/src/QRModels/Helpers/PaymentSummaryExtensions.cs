@@ -5,16 +5,6 @@ using Taltevo.CommonTypes;
 
 namespace QRModels.Helpers
 {
-    public static class ExceptionExtensions
-    {
-        /// <summary>The innermost exception's message.</summary>
-        public static string ExtractMessage(this System.Exception ex)
-        {
-            while (ex.InnerException != null) ex = ex.InnerException;
-            return ex.Message;
-        }
-    }
-
     /// <summary>The lines of a bill as the cart and order pages list them.</summary>
     public static class PaymentSummaryExtensions
     {

@@ -25,6 +25,7 @@ namespace ObvoRio.Services
         public static AppSessionInfoModel Session { get; set; }
 
         static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
+        string _deviceID;
 
         protected IDevice Device { get; }
         protected ILoggingService Logger { get; }
@@ -96,7 +97,7 @@ namespace ObvoRio.Services
                 request.Headers.TryAddWithoutValidation("X-User-Email", session.Account?.UserEmail ?? string.Empty);
             }
             if (Device != null)
-                request.Headers.TryAddWithoutValidation("X-Device-ID", Device.GetMachineID() ?? string.Empty);
+                request.Headers.TryAddWithoutValidation("X-Device-ID", _deviceID ?? (_deviceID = Device.GetMachineID() ?? string.Empty));
 
             Logger?.Debug("{0} {1}", request.Method, request.RequestUri);
             using (var response = await Http.SendAsync(request))

@@ -84,21 +84,5 @@ namespace ObvoRio.Services
         public async Task<ConfigurationInfo> GetConfigDetails() => await GetAsync<ConfigurationInfo>("GetConfigDetails");
 
         public async Task<IList<FillableForm>> GetFillableForms() => await GetAsync<IList<FillableForm>>("GetFillableForms");
-
-        class ContentUrlInfo
-        {
-            public string Url { get; set; }
-            public IList<ForumItemDetail> Queries { get; set; }
-            public IList<GIDInfo> GIDs { get; set; }
-            public IList<RuleInfo> Versions { get; set; }
-        }
-
-        class DownloadRequestResult
-        {
-            public bool Queued { get; set; }
-            public bool IAPPurchased { get; set; }
-            public string ErrorReason { get; set; }
-            public string IAPRef { get; set; }
-        }
     }
 }

@@ -43,8 +43,12 @@ namespace ObvoRio.ViewModels
 
         public bool IsAccessible => new FeatureAccessManager().HasAccess(this, ForEntity, ForRuleType);
 
+        SubjectIAP _iap;
+
         [JsonIgnore]
-        public SubjectIAP IAP => string.IsNullOrEmpty(Model.IAP) ? null : JsonConvert.DeserializeObject<SubjectIAP>(Model.IAP);
+        public SubjectIAP IAP => _iap ?? (_iap = string.IsNullOrEmpty(Model.IAP) ? null : JsonConvert.DeserializeObject<SubjectIAP>(Model.IAP));
+
+        protected override void InitModel() => _iap = null;
 
         public IEnumerable<IAPData> IAPRefAccess => IAP?.Access;
 

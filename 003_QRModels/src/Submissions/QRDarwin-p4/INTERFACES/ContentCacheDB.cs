@@ -20,7 +20,6 @@ namespace ObvoRio.BackingStore
         static string _dbPath;
 
         public DbSet<ContentMeta> ContentList { get; set; }
-        public DbSet<Content> Contents { get; set; }
         public DbSet<TblEBook> EBooks { get; set; }
         public DbSet<TblEBookBuild> Builds { get; set; }
 
