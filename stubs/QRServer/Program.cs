@@ -311,6 +311,23 @@ Post<OMSearchCriteria>(Om + "GetOMListForSubject", (c, b) => Paging.Page(seed.OM
     .Where(o => Paging.Matches(b.Keyword, o.Title, o.OM?.Number, o.GI))
     .OrderByDescending(o => o.OM?.Dated).Select(Store.Slim), b.PagingData));
 
+// Announcements by date window and keyword. A signed-in user gets a link to the content (encrypted as other content);
+// otherwise the content comes with the announcement.
+Post<AnnouncementSearchCriteria>(Om + "GetAnnouncements", (c, b) =>
+{
+    var u = OptUser(c);
+    return Paging.Page(seed.Announcements
+        .Where(a => (b.FromDate == null || a.Date >= b.FromDate) && (b.ToDate == null || a.Date <= b.ToDate))
+        .Where(a => Paging.Matches(b.Keyword, a.Title))
+        .OrderByDescending(a => a.Date)
+        .Select(a =>
+        {
+            var x = Store.Clone<AnnouncementDetailInfo>(a);
+            if (u != null) { x.Content = null; x.ContentURL = $"{Base(c)}/content/{(int)EntityType.Announcement}/{a.PID}?t={store.FileToken(u)}"; }
+            return x;
+        }), b.PagingData);
+});
+
 Post<CaseLawSearchCriteria>(Om + "GetCaseLawsForSubject", (c, b) => Paging.Page(seed.CaseLaws
     .Where(x => !x.IsDeleted && SubjectIs(x.SubjectID, b.SubjectID, b.Subject) && (b.PID == null || x.PID == b.PID))
     .Where(x => Paging.Matches(b.Keyword, x.Title, x.Citation, x.Parties))

@@ -153,10 +153,21 @@ namespace Xamarin.Essentials
 
     public enum BrowserLaunchMode { SystemPreferred, External }
 
+    public enum BrowserTitleMode { Default, Show, Hide }
+
+    public class BrowserLaunchOptions
+    {
+        public BrowserLaunchMode LaunchMode { get; set; }
+        public BrowserTitleMode TitleMode { get; set; }
+        public Color PreferredControlColor { get; set; }
+        public Color PreferredToolbarColor { get; set; }
+    }
+
     public static class Browser
     {
         public static Task<bool> OpenAsync(string uri, BrowserLaunchMode mode = BrowserLaunchMode.SystemPreferred) => Opened("BROWSER " + uri);
         public static Task<bool> OpenAsync(Uri uri, BrowserLaunchMode mode = BrowserLaunchMode.SystemPreferred) => Opened("BROWSER " + uri);
+        public static Task<bool> OpenAsync(string uri, BrowserLaunchOptions options) => Opened("BROWSER " + uri);
         internal static Task<bool> Opened(string note) { ConsoleHost.Notify(note); return Task.FromResult(true); }
     }
 

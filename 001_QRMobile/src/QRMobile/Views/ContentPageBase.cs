@@ -14,5 +14,8 @@ namespace QRMobile.Views
         public IDataServices Services => Plugins?.Services;
 
         public ILoggingService Logger => Plugins?.Logger;
+
+        /// <summary>Shows or hides the page's busy indicator, from any thread.</summary>
+        public void SetBusy(bool busy) => Device.BeginInvokeOnMainThread(() => IsBusy = busy);
     }
 }

@@ -34,7 +34,7 @@ namespace QRMobile.Views
         private ContentStyleOptions options = new ContentStyleOptions();
         private ContentAction _action;
 
-        public EntityContent(bool showVersion = false, ContentAction action = ContentAction.Fetch)
+        public EntityContent(bool showVersion = false, ContentAction action = ContentAction.Fetch, bool useModals = false)
         {
             InitializeComponent();
             _action = action;

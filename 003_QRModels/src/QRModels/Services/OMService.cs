@@ -32,6 +32,9 @@ namespace ObvoRio.Services
         public async Task<SearchResult<RuleInfo>> GetRulesForSubject(RuleSearchCriteria criteria)
             => await PostAsync<RuleSearchCriteria, SearchResult<RuleInfo>>("GetRulesForSubject", criteria);
 
+        public async Task<SearchResult<AnnouncementDetailInfo>> GetAnnouncements(Taltevo.CommonTypes.DataTypes.AnnouncementSearchCriteria criteria)
+            => await PostAsync<Taltevo.CommonTypes.DataTypes.AnnouncementSearchCriteria, SearchResult<AnnouncementDetailInfo>>("GetAnnouncements", criteria);
+
         public async Task<OMInfo> GetOMbyPID(long pid) => await GetAsync<OMInfo>("GetOMbyPID", ("pid", pid));
 
         public async Task<CaseLawItemDetail> GetCLbyPID(long pid) => await GetAsync<CaseLawItemDetail>("GetCLbyPID", ("pid", pid));

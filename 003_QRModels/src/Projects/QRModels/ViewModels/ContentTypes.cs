@@ -48,7 +48,15 @@ namespace ObvoRio.ViewModels
         string DownloadPurchaseID { get; }
         string DownloadIAPRef { get; }
         ICommand OnSelectEntityCommand { get; set; }
+        bool IsBusy { get; set; }
+        bool CanDownload { get; }
+        bool CanPurchaseAccess { get; }
+        string ShareUrl { get; }
+        IEnumerable<IAPData> IAPRefAccess { get; }
+        ICommand RequestDownloadCommand { get; }
+        ICommand PurchaseAccessCommand { get; }
         bool IsBookmarked();
+        Task<bool> Bookmark();
         string GetJson();
         bool HasAccess(ContentAction action = ContentAction.View);
         void CheckAccess(ContentAction action = ContentAction.View, bool countForAccess = true);
