@@ -214,6 +214,9 @@ namespace Xamarin.Forms
         public void Unfocus() { SetValueCore(IsFocusedProperty, false, true); Unfocused?.Invoke(this, new FocusEventArgs(this, false)); }
 
         protected virtual void OnSizeAllocated(double width, double height) { }
+
+        /// <summary>Asks for a new layout pass; the console host lays nothing out.</summary>
+        protected virtual void InvalidateMeasure() { }
         internal void Allocate(double width, double height)
         {
             if (Width == width && Height == height) return;
@@ -359,17 +362,18 @@ namespace Xamarin.Forms
         internal abstract void AttachTo(BindableObject target);
         internal virtual void DetachFrom(BindableObject target) => SetActive(target, false);
 
-        internal void Evaluate(BindableObject target, object current)
+        internal void Evaluate(BindableObject target, object current) => SetActive(target, Matches(current, Value));
+
+        internal static bool Matches(object current, object expected)
         {
-            object expected = Value;
             if (expected is string s && current != null && !(current is string))
             {
                 try { expected = ConvertTo(s, current.GetType()); } catch (Exception) { }
             }
-            SetActive(target, Equals(current, expected) || (current != null && expected != null && current.ToString() == expected.ToString() && current.GetType().IsEnum));
+            return Equals(current, expected) || (current != null && expected != null && current.ToString() == expected.ToString() && current.GetType().IsEnum);
         }
 
-        void SetActive(BindableObject target, bool active)
+        internal void SetActive(BindableObject target, bool active)
         {
             lock (saved)
             {
@@ -441,6 +445,40 @@ namespace Xamarin.Forms
         {
             if (Binding == null) return;
             target.AddExtraBinding(new BindingExpression(target, ValueProbe, Binding, v => Evaluate(target, v)));
+        }
+    }
+
+    public abstract class Condition
+    {
+    }
+
+    public sealed class BindingCondition : Condition
+    {
+        public BindingBase Binding { get; set; }
+        public object Value { get; set; }
+    }
+
+    /// <summary>Applies its setters while every one of its binding conditions holds.</summary>
+    [ContentProperty(nameof(Setters))]
+    public sealed class MultiTrigger : TriggerBase
+    {
+        public MultiTrigger(Type targetType) : base(targetType) { }
+        public IList<Condition> Conditions { get; } = new List<Condition>();
+
+        internal override void AttachTo(BindableObject target)
+        {
+            var conditions = Conditions.OfType<BindingCondition>().ToList();
+            var current = new object[conditions.Count];
+            for (var i = 0; i < conditions.Count; i++)
+            {
+                var index = i;
+                var probe = BindableProperty.Create("Condition" + i, typeof(object), typeof(MultiTrigger));
+                target.AddExtraBinding(new BindingExpression(target, probe, conditions[i].Binding, v =>
+                {
+                    current[index] = v;
+                    SetActive(target, conditions.Select((c, k) => Matches(current[k], c.Value)).All(m => m));
+                }));
+            }
         }
     }
 

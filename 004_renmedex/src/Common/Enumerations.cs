@@ -161,7 +161,8 @@ namespace Taltevo.CommonTypes
         SoftCopy = Electronic,
         PickUp = Direct,
         StoreCollection = 102,
-        DispatchLater = 101
+        DispatchLater = 101,
+        Unknown = None
     }
 
     [Serializable]

@@ -27,6 +27,8 @@ namespace QRTypes
         // Other names the parts use
         SUBMITTED = PendingApproval,
         ANSWERED = Answered,
-        TERMINATED = Rejected
+        TERMINATED = Rejected,
+        // A status the pages name and the enum did not have
+        ReadyForCustomerReply = 7
     }
 }

@@ -30,7 +30,15 @@ namespace Taltevo.CommonTypes {
         Euphoria = 11,
         // Other names the parts use
         BASIC = Basic,
-        TRIAL = Trial
+        TRIAL = Trial,
+        // Scheme types the pages name and the enum did not have
+        Individual = 20,
+        Student = 21,
+        Corporate = 22,
+        Pro = 23,
+        Library = 24,
+        College = 25,
+        University = 26
     }
     [DataContract(Namespace = "https://www.books-publisher.example")]
     [Serializable]

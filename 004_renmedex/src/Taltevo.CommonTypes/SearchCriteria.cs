@@ -94,10 +94,10 @@ namespace Taltevo.CommonTypes
     public class CGHSLocation
     {
         [DataMember]
-        public long ID { get; set; }
+        public long CGHSLocationID { get; set; }
 
         [DataMember]
-        public string Name { get; set; }
+        public string LocationName { get; set; }
     }
 
     [DataContract]
@@ -121,6 +121,12 @@ namespace Taltevo.CommonTypes
 
         [DataMember]
         public string Specialities { get; set; }
+
+        [DataMember]
+        public string Procedures { get; set; }
+
+        [DataMember]
+        public string Url { get; set; }
     }
 
     /// <summary>A named item with a short id, such as an MCQ chapter.</summary>

@@ -27,5 +27,6 @@ namespace QRMobile.ViewModels
     /// <summary>The app's view model base for the pages' own view models.</summary>
     public class BaseViewModelX : ObvoRio.ViewModels.BaseViewModel
     {
+        public QRModels.ViewModels.IDevice Device => Plugins?.Device;
     }
 }

@@ -79,7 +79,6 @@ namespace QRMobile.Views
 
                 this.VM.CurrentItem = lastMcq;
                 this.VM.IsBusy = false;
-                this.VM.Plugins.Device.Alert.StopBusy();
             });
         }
 

@@ -69,7 +69,7 @@ namespace ObvoRio.Infrastructure
         Task Initialize(bool isOfflineMode = false);
         Task ValidateSession();
         Task<AccountInfoViewModel> UpdateAccount(bool sendEvent = true);
-        Task<bool> VerifyMobile(bool skipIfVerified);
+        Task<bool> VerifyMobile(bool skipIfVerified = true);
         bool CheckAuth();
         Task CheckLicence();
         Task<AppSessionInfoModel> Authenticate(LoginInfoModel loginInfo);

@@ -254,7 +254,11 @@ namespace Utilities
             Email,
             Percent,
             Year,
-            Address
+            Address,
+            // Field types the pages name and the enum did not have
+            Note,
+            Decimal,
+            DateAndTimeValue
         }
         public class FormField : INotifyPropertyChanged
         {

@@ -22,7 +22,15 @@ namespace ObvoRio.ViewModels
     {
         public SubjectInfoViewModel() : base(null) { }
 
-        public SubjectInfoViewModel(SubjectInfo model) : base(model) { }
+        public SubjectInfoViewModel(SubjectInfo model) : base(model)
+        {
+            SelectedCommand = new QRDelegateCommand(o => OnSelected?.Invoke(this));
+        }
+
+        /// <summary>Called when the subject is chosen in a subject list.</summary>
+        public Action<SubjectInfoViewModel> OnSelected { get; set; }
+
+        public System.Windows.Input.ICommand SelectedCommand { get; }
 
         public long ID => Model.ID;
 

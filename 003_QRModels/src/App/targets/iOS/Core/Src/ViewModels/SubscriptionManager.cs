@@ -181,7 +181,7 @@ namespace QRModels.ViewModels
 			return (false, false, "Kindly purchase this cloudbook from our website to access it");
 		}
 
-		public (bool HasAccess, bool DisplayAccessLink, string Reason) CanAccessCloudbook(EBookViewModel vm, Taltevo.CommonTypes.EBookBuildInfo build)
+		public (bool carryOn, bool upgradeNeeded, string reason) CanAccessCloudbook(EBookViewModel vm, Taltevo.CommonTypes.EBookBuildInfo build)
 		{
 			if (vm.IsHandbook)
 			{
