@@ -94,7 +94,7 @@ namespace Taltevo.CommonTypes
     public class CGHSLocation
     {
         [DataMember]
-        public long CGHSLocationID { get; set; }
+        public long? CGHSLocationID { get; set; }
 
         [DataMember]
         public string LocationName { get; set; }
@@ -156,5 +156,11 @@ namespace Taltevo.CommonTypes
 
         [DataMember]
         public string SupportPhone { get; set; }
+
+        [DataMember]
+        public bool DisplayMarquee { get; set; }
+
+        [DataMember]
+        public string MarqueeText { get; set; }
     }
 }

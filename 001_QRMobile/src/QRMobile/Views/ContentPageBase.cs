@@ -1,7 +1,13 @@
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using ObvoRio.Services;
+using ObvoRio.Infrastructure;
 using ObvoRio.ViewModels;
 using QRModels.Infrastructure;
 using QRModels.ViewModels;
+using Taltevo.CommonTypes;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace QRMobile.Views
@@ -22,6 +28,38 @@ namespace QRMobile.Views
                 if (e is VisualElement v && v.Resources != null && v.Resources.TryGetValue(key, out var value) && value is T found)
                     return found;
             return Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out var appValue) && appValue is T appFound ? appFound : default(T);
+        }
+
+        /// <summary>The cart (books or forms) that the page adds items to.</summary>
+        public ArticleType CurrentAT { get; set; } = ArticleType.Book;
+
+        /// <summary>Shows the number of items in the page's cart on its cart badge.</summary>
+        public void UpdateBadge()
+        {
+            var count = Plugins?.ShoppingCart?.GetCart(CurrentAT).CartItems.Sum(i => i.Quantity) ?? 0;
+            if (this.FindByName<ContentView>("cartBadgeView") is ContentView badge)
+                badge.Content = count == 0 ? null : new Label { Text = count.ToString() };
+        }
+
+        /// <summary>Writes to the sales team about an item (for items that cannot be bought online).</summary>
+        public async Task ContactSales(ItemInfoViewModel item)
+        {
+            var to = SessionManager.Instance.AccountInfo?.Configuration?.SupportEmail ?? "support@swamypublishers.example";
+            await Email.ComposeAsync(new EmailMessage
+            {
+                Subject = $"Enquiry: {item.Model.ItemClassSlim?.Name} ({item.Model.ItemCode})",
+                Body = $"Please let me know how I can buy {item.Model.ItemClassSlim?.Name}, edition {item.Model.FGEdition}.",
+                To = { to }
+            });
+        }
+
+        protected bool SetProperty<T>(ref T backingStore, T value, [CallerMemberName] string propertyName = "")
+        {
+            if (System.Collections.Generic.EqualityComparer<T>.Default.Equals(backingStore, value))
+                return false;
+            backingStore = value;
+            OnPropertyChanged(propertyName);
+            return true;
         }
 
         /// <summary>Shows or hides the page's busy indicator, from any thread.</summary>

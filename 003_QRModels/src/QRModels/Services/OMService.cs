@@ -79,8 +79,8 @@ namespace ObvoRio.Services
         public async Task<IList<IList<AppDownloadRequest>>> GetRequestedDownloads(string customerCode)
             => await GetAsync<IList<IList<AppDownloadRequest>>>("GetRequestedDownloads", ("customerCode", customerCode));
 
-        public async Task<IList<OMInfo>> GetGSRNotificationsForSubject(long subjectID)
-            => await GetAsync<IList<OMInfo>>("GetGSRNotificationsForSubject", ("subjectID", subjectID));
+        public async Task<IList<GIDInfo>> GetGSRNotificationsForSubject(long subjectID)
+            => await GetAsync<IList<GIDInfo>>("GetGSRNotificationsForSubject", ("subjectID", subjectID));
 
         public async Task<IList<Info>> GetChapters() => await GetAsync<IList<Info>>("GetChapters");
 

@@ -6,6 +6,7 @@ using QRModels.Models.Item;
 using QRTypes;
 using QRTypes.Resources;
 using System.Web;
+using Taltevo.CommonTypes;
 
 namespace QRMobile.Views
 {
