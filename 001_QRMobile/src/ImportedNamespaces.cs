@@ -13,6 +13,8 @@ namespace ObvoRio.Mobile.ViewModels { }
 namespace ObvoRio.Model { }
 namespace ObvoRio.Models { }
 namespace ObvoRio.Types { }
+namespace ObvoRio.UserControls { }
+namespace ObvoRio.Utilities { }
 namespace ObvoRio.UI { }
 namespace ObvoRio.View.Views { }
 namespace ObvoRio.ViewModels.Bi { }
@@ -39,6 +41,7 @@ namespace QRMobile.Popups { }
 namespace QRMobile.Properties { }
 namespace QRMobile.Sqlite { }
 namespace QRMobile.Utils { }
+namespace QRMobile.Views.SubPages { }
 namespace QRModels.Entities { }
 namespace QRModels.Models { }
 namespace QRModels.Models.Item { }

@@ -168,7 +168,7 @@ Post<Registration>(Account + "Create", (c, b) =>
     // The customer record starts with an address holding the name; the app reads a default address.
     store.Addresses.Add(new AddressInfo { ID = store.NextId(), CustomerCode = code, Name = u.Name, IsDefault = true });
     Console.WriteLine($"[account] registered {email} as {code} on the {u.Subscription.AccessControl.PlanName} plan");
-    return new SignupResult { UserEmail = email, Message = "Registration successful. Please log in", PendingEmailVerification = false };
+    return new SignupResult { Users = new List<UserAccount> { new UserAccount { UserEmail = email, Name = u.Name, CustomerCode = code } } };
 });
 
 Post<AppAuthInfo>(Account + "SessionValidate", (c, b) =>
@@ -379,7 +379,7 @@ Get(Om + "GetContentUrl", c =>
     var item = store.Item(entity, pid) ?? throw Fail(404, "This item is not available");
     var rule = seed.Rules.FirstOrDefault(r => r.PID == pid);
     var isAct = entity is EntityType.Rule or EntityType.Act && rule != null && Store.IsAct(rule);
-    if (u.Subscription.Expiry < DateTime.UtcNow) throw Fail(403, $"Your {u.Subscription.SchemeName} plan has expired. Please renew your subscription");
+    if (u.Subscription.EndUTC < DateTime.UtcNow) throw Fail(403, $"Your {u.Subscription.SchemeName} plan has expired. Please renew your subscription");
     var access = store.Access(u, entity, item.SubjectID, isAct);
     if (access?.IsEnabled != true && !store.BoughtSubjectAccess(u, item.SubjectID))
         throw Fail(403, $"Your {u.Subscription.SchemeName} plan does not include this content. Please upgrade");
@@ -489,7 +489,7 @@ Get(Util + "GetMCQSubjectList2", c => seed.Subjects.ToDictionary(s => s.Name, s 
 
 void CheckMCQ(User u, IEnumerable<long> subjectIDs, bool random)
 {
-    if (u.Subscription.Expiry < DateTime.UtcNow) throw Fail(403, "Your plan has expired. Please renew your subscription");
+    if (u.Subscription.EndUTC < DateTime.UtcNow) throw Fail(403, "Your plan has expired. Please renew your subscription");
     var access = u.Subscription.AccessControl?.MCQAccess;
     if (random && access?.IsRandomTestEnabled != true) throw Fail(403, "Please upgrade your plan to take random tests");
     foreach (var id in subjectIDs)
@@ -852,7 +852,7 @@ Get(Cart + "UpdateAddress", c =>
     var o = MyOrder(u, Q(c, "orderCode"));
     if (o.NewOrderStatus is not (OrderStatus2.OrderReceived or OrderStatus2.PendingDispatch)) throw Fail(400, "The address of a dispatched or cancelled order cannot be changed");
     o.ShippingAddress = AddressesOf(u).FirstOrDefault(a => a.ID == QL(c, "addressID")) ?? throw Fail(404, "Address not found");
-    return null;
+    return o;
 });
 
 // The payment gateway the order's GatewayInfo points to: posting the order's fields pays it.

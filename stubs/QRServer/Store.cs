@@ -151,7 +151,7 @@ public class Store
         var plan = Plan(schemeType) ?? throw new ApiException(404, "Unknown subscription plan");
         var sub = Clone<AppSubscription>(plan);
         sub.StartDate = DateTime.UtcNow;
-        sub.Expiry = DateTime.UtcNow.AddDays(days ?? plan.ValidityDays);
+        sub.EndUTC = DateTime.UtcNow.AddDays(days ?? plan.ValidityDays);
         return sub;
     }
 

@@ -11,7 +11,7 @@ namespace QRMobile
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UWPAppShell : Shell
     {
-        private Grid CreateFlyoutHeader()
+        private Grid LoadFlyoutHeader()
         {
             var header = new Grid
             {

@@ -9,6 +9,7 @@ namespace QRMobile
 {
     public partial class UWPAppShell : Xamarin.Forms.Shell
     {
+        ShellContent homePage;
         public UWPAppShell()
         {
             InitializeComponent();

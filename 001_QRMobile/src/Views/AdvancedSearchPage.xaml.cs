@@ -13,19 +13,19 @@ namespace QRMobile.Views
 
             EntityViewFactory factory = new EntityViewFactory();
 
-            hAll.Content = factory.GetView(EntityType.All, null, showClearButton: false, showLabels: true);
+            hAll.Content = factory.GetView(EntityType.All, null, showSubjectFilter: false, showSearch: true);
             hAll.BindingContext = new { Entity = EntityType.All };
 
-            hOM.Content = factory.GetView(EntityType.All, EntityType.OM, showClearButton: false, showLabels: false);
+            hOM.Content = factory.GetView(EntityType.All, EntityType.OM, showSubjectFilter: false, showSearch: false);
             hOM.BindingContext = new { Entity = EntityType.OM };
 
-            hCL.Content = factory.GetView(EntityType.All, EntityType.CL, showClearButton: false, showLabels: false);
+            hCL.Content = factory.GetView(EntityType.All, EntityType.CL, showSubjectFilter: false, showSearch: false);
             hCL.BindingContext = new { Entity = EntityType.CL };
 
-            hForum.Content = factory.GetView(EntityType.All, EntityType.Forum, showClearButton: false, showLabels: false);
+            hForum.Content = factory.GetView(EntityType.All, EntityType.Forum, showSubjectFilter: false, showSearch: false);
             hForum.BindingContext = new { Entity = EntityType.Forum };
 
-            hRules.Content = factory.GetView(EntityType.All, EntityType.Rules, showClearButton: false, showLabels: false);
+            hRules.Content = factory.GetView(EntityType.All, EntityType.Rules, showSubjectFilter: false, showSearch: false);
             hRules.BindingContext = new { Entity = EntityType.Rules };
         }
     }

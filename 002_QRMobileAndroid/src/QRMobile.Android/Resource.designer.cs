@@ -1,6 +1,5 @@
 namespace QRMobile.Droid
 {
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
     public partial class Resource
     {
         static Resource()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 namespace Taltevo.CommonTypes
@@ -65,13 +66,7 @@ namespace Taltevo.CommonTypes
     public class SignupResult
     {
         [DataMember]
-        public string UserEmail { get; set; }
-
-        [DataMember]
-        public string Message { get; set; }
-
-        [DataMember]
-        public bool PendingEmailVerification { get; set; }
+        public IList<UserAccount> Users { get; set; }
     }
 
     [DataContract]

@@ -118,7 +118,21 @@ namespace Taltevo.CommonTypes
         public DateTime? StartDate { get; set; }
 
         [DataMember]
-        public DateTime? Expiry { get; set; }
+        public DateTime? EndUTC { get; set; }
+
+        [DataMember]
+        public string Description { get; set; }
+
+        /// <summary>Where the plan was bought (<see cref="Taltevo.CommonTypes.Platform"/>); none when sold by the publisher.</summary>
+        [DataMember]
+        public int? Platform { get; set; }
+    }
+
+    /// <summary>The app stores that sell subscriptions.</summary>
+    public enum Platform
+    {
+        AppStore = 1,
+        PlayStore = 2
     }
 
     [DataContract]

@@ -185,7 +185,7 @@ namespace Xamarin.Forms.Xaml
                         {
                             Type t;
                             try { t = a.GetType(n + "." + c, false); } catch { continue; }
-                            if (t != null && (t.IsPublic || t.IsNestedPublic || a == typeof(XamlLoader).Assembly)) { found = t; goto done; }
+                            if (t != null && (t.IsPublic || t.IsNestedPublic || hint == null || a == typeof(XamlLoader).Assembly)) { found = t; goto done; }
                         }
                 done:;
             }

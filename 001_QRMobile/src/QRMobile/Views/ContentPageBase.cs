@@ -64,5 +64,15 @@ namespace QRMobile.Views
 
         /// <summary>Shows or hides the page's busy indicator, from any thread.</summary>
         public void SetBusy(bool busy) => Device.BeginInvokeOnMainThread(() => IsBusy = busy);
+
+        /// <summary>A toolbar item showing a FontAwesome glyph.</summary>
+        protected ToolbarItem TBI(int priority, ToolbarItemOrder order, string text, string automationId, string glyph) => new ToolbarItem
+        {
+            Priority = priority,
+            Order = order,
+            Text = text,
+            AutomationId = automationId,
+            IconImageSource = new FontImageSource { Glyph = glyph, FontFamily = FindDynamicResource<string>("FAFamily") }
+        };
     }
 }

@@ -13,11 +13,6 @@ namespace QRMobile.Views
 	[XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SubscriptionPage : ContentPageBase
     {
-        public SubscriptionPage()
-        {
-            InitializeComponent();
-        }
-
         #region Views
         /// <summary>
         /// Looks a resource up in the page resources first, then in the application resources.
@@ -32,7 +27,7 @@ namespace QRMobile.Views
         /// <summary>
         /// Template view for one subscription in the list.
         /// </summary>
-        private View LoadDataTemplate()
+        private View CreateFeatureItem()
         {
             Label nameLabel = new Label
             {

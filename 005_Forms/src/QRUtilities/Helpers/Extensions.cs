@@ -69,6 +69,10 @@ namespace QRUtilities.Extensions
 {
     public static class HttpExtensions
     {
+        /// <summary>As below, for a completion handler that does not wait.</summary>
+        public static Task DownloadStream(this HttpClient client, string url, Stream output, Action<double> progress, Action<long> completed, CancellationToken token = default)
+            => client.DownloadStream(url, output, progress, total => { completed(total); return Task.CompletedTask; }, token);
+
         /// <summary>Downloads url into output, reporting progress in percent, then calls completed with the byte count (0 if cancelled).</summary>
         public static async Task DownloadStream(this HttpClient client, string url, Stream output, Action<double> progress, Func<long, Task> completed, CancellationToken token = default)
         {

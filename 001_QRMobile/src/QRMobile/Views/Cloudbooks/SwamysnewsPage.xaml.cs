@@ -47,7 +47,7 @@ namespace QRMobile.Views
                 else
                 {
                     if (itemCodes == null)
-                        AllBooks = new EBookSearchVM(showAllIfNoCriteria: false) { getAccessibleBooksOnly = accessibleBooksOnly };
+                        AllBooks = new EBookSearchVM(false) { getAccessibleBooksOnly = accessibleBooksOnly };
                     else
                         AllBooks = new EBookSearchVM(itemCodes) { getAccessibleBooksOnly = accessibleBooksOnly };
                     AllBooks.forNews = forNews;

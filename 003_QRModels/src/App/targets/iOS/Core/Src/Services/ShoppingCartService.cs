@@ -64,9 +64,9 @@ namespace QRModels.Services
 				);
 		}
 
-		public async Task UpdateAddress(string orderCode, long addressID)
+		public async Task<QRTypes.OrderInfo> UpdateAddress(string orderCode, long addressID)
 		{
-			await GetAsync2("UpdateAddress", ("orderCode", orderCode),
+			return await GetAsync<QRTypes.OrderInfo>("UpdateAddress", ("orderCode", orderCode),
 				("addressID", addressID));
 		}
 	}
