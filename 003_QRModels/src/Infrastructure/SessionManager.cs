@@ -43,7 +43,9 @@ namespace ObvoRio.Infrastructure
 				return _Instance;
 			}
 		}
-		public AppSessionInfoViewModel Session { get; private set; }
+		private AppSessionInfoViewModel session;
+		/// <summary>The signed-in session; the services send its credentials with each call.</summary>
+		public AppSessionInfoViewModel Session { get => session; private set { session = value; ClientServiceBase.Session = value?.Model; } }
 		public AccountInfoViewModel AccountInfo => Session?.AccountInfo;
 		public string LicenceKey { get; set; }
 		public LicenseManager.License Licence { get; set; }
