@@ -16,9 +16,9 @@ namespace QRModels.ViewModels
             switch (eType)
             {
                 case EntityType.OM: return new OMInfoViewModel(JsonConvert.DeserializeObject<OMInfo>(json));
-                case EntityType.CL: return new CaseLawInfoViewModel(JsonConvert.DeserializeObject<CaseLawItemDetail>(json));
-                case EntityType.RF: return new ForumInfoViewModel(JsonConvert.DeserializeObject<ForumItemDetail>(json));
-                case EntityType.RULE: return new RuleInfoViewModel(JsonConvert.DeserializeObject<RuleInfo>(json));
+                case EntityType.CaseLaw: return new CaseLawInfoViewModel(JsonConvert.DeserializeObject<CaseLawItemDetail>(json));
+                case EntityType.ReadersForum: return new ForumInfoViewModel(JsonConvert.DeserializeObject<ForumItemDetail>(json));
+                case EntityType.Rule: return new RuleInfoViewModel(JsonConvert.DeserializeObject<RuleInfo>(json));
                 default: return null;
             }
         }

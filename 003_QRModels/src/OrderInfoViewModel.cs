@@ -78,7 +78,7 @@ namespace QRModels.ViewModels
                 if(this.Model.NewOrderStatus == OrderStatus2.Cancelled 
                         || this.Model.NewOrderStatus == OrderStatus2.Completed)
                     return false;
-                if (this.Model.DispatchMode == DispatchMode.PickUp)
+                if (this.Model.DispatchMode == DispatchMode.Direct)
                     return false;
                 return true;
             }
@@ -92,13 +92,13 @@ namespace QRModels.ViewModels
                     return false;
                 if (this.Model.NewOrderStatus == OrderStatus2.Closed)
                     return false;
-                if (this.Model.NewOrderStatus == OrderStatus2.ReadyForDispatch)
+                if (this.Model.NewOrderStatus == OrderStatus2.PendingDispatch)
                     return false;
                 
                 var Modes = new List<DispatchMode>()
                 {
-                    DispatchMode.HomeDelivery,
-                    DispatchMode.SoftCopy,
+                    DispatchMode.Courier,
+                    DispatchMode.Electronic,
                     DispatchMode.Courier,
                     DispatchMode.RegisteredPost,
                     DispatchMode.SpeedPost

@@ -278,7 +278,7 @@ namespace ObvoRio.Infrastructure
 				AddressLine1 = Session.Model.Account.CustomerDetail?.AddressLine1 ?? string.Empty,
 				AddressLine2 = Session.Model.Account.CustomerDetail?.AddressLine2 ?? string.Empty,
 				Pin = Session.Model.Account.CustomerDetail?.Pin ?? string.Empty,
-				PreferredDispatchMode = Session.Model.Account.CustomerDetail?.PreferredDispatchMode ?? DispatchMode.Post,
+				PreferredDispatchMode = Session.Model.Account.CustomerDetail?.PreferredDispatchMode ?? DispatchMode.BookPost,
 				FulfilledByTaltevo = Session.Model.Account.CustomerDetail?.FulfilledByTaltevo ?? false
 			};
 

@@ -58,9 +58,7 @@ namespace Taltevo.CommonTypes
         [EnumMember]
         Watch = 5,
         [EnumMember]
-        Unknown = 6,
-        // Other names the parts use
-        Phone = Mobile
+        Unknown = 6
     }
     [Serializable]
     [DataContract(Namespace = "http://www.zenmeto.com")]
@@ -155,14 +153,8 @@ namespace Taltevo.CommonTypes
         [EnumMember]
         [Description("None")]
         None = 100,
-        // Other names the parts use
-        Post = BookPost,
-        HomeDelivery = Courier,
-        SoftCopy = Electronic,
-        PickUp = Direct,
         StoreCollection = 102,
         DispatchLater = 101,
-        Unknown = None
     }
 
     [Serializable]
@@ -296,8 +288,6 @@ namespace Taltevo.CommonTypes
         [EnumMember]
         [Description("(*.rtf) Rich Text Document")]
         RTF = 8,
-        // Other names the parts use
-        CloudBook = AYR,
         SebPdf = 9
     }
 

@@ -69,21 +69,6 @@ namespace OMTypes
         [EnumMember]
         [Description("Cloudbooks")]
         Cloudbooks = 10,
-        // Other names the parts use for the same entities
-        All = Any,
-        CL = CaseLaw,
-        kCaseLaw = CaseLaw,
-        RF = ReadersForum,
-        Forum = ReadersForum,
-        RegionForum = ReadersForum,
-        Result = ReadersForum,
-        kReadersForum = ReadersForum,
-        OfficeMemorandum = OM,
-        kOM = OM,
-        RULE = Rule,
-        Rules = Rule,
-        kRule = Rule,
-        Cloudbook = Cloudbooks,
         // Entities named by the parts and not listed above
         [Description("Acts")]
         Act = 11,
@@ -145,11 +130,6 @@ namespace OMTypes
         [EnumMember]
         [Description("TBL")]
         Table = 'T',
-        // Other names the parts use for the same rule types
-        Schedule = Schedules,
-        Form = Forms,
-        TABLE = Table,
-        SECTIONS = Sec,
         // Rule types named by the parts and not listed above
         [Description("ACT")]
         Act = 'a',

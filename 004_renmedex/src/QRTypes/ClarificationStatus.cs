@@ -24,10 +24,6 @@ namespace QRTypes
         [EnumMember]
         [Description("Assigned")]
         AssignedForReply = 6,
-        // Other names the parts use
-        SUBMITTED = PendingApproval,
-        ANSWERED = Answered,
-        TERMINATED = Rejected,
         // A status the pages name and the enum did not have
         ReadyForCustomerReply = 7
     }

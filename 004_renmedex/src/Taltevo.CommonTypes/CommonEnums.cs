@@ -28,9 +28,6 @@ namespace Taltevo.CommonTypes {
         Authorizor = 10,
         [EnumMember]
         Euphoria = 11,
-        // Other names the parts use
-        BASIC = Basic,
-        TRIAL = Trial,
         // Scheme types the pages name and the enum did not have
         Individual = 20,
         Student = 21,
@@ -181,9 +178,6 @@ namespace Taltevo.CommonTypes {
         Consultation = 12,
         [EnumMember]
         InAppConsumable = 14,
-        // Other names the parts use
-        Books = Book,
-        Combo = BookCombo,
         Software = 15
     }
 
@@ -311,9 +305,7 @@ namespace Taltevo.CommonTypes {
         Disabled = 6,
         [EnumMember]
         [Description("Early Application")]
-        Early = 7,
-        // Other names the parts use
-        Valid = Accepted
+        Early = 7
     }
 
     [DataContract]

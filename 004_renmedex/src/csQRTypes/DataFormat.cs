@@ -18,8 +18,6 @@ namespace QRTypes
         [EnumMember]
         PDF = 4,
         [EnumMember]
-        RTF = 5,
-        // Other names the parts use
-        HTML = Html
+        RTF = 5
     }
 }

@@ -15,8 +15,6 @@ namespace QRTypes
         From2006to2015 = 2,
         [EnumMember]
         [Description("2016-Current")]
-        From2016toCurrentYear = 3,
-        // Other names the parts use
-        CAT_II = From2006to2015
+        From2016toCurrentYear = 3
     }
 }

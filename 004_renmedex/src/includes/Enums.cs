@@ -116,8 +116,6 @@ namespace Taltevo.CommonTypes
 		[EnumMember]
 		[Description("Pending Dealer Confirmation")]
 		PendingDealerConfirmation = 12,
-        // Other names the parts use
-        ReadyForDispatch = PendingDispatch,
         Delivered = 13,
         Completed = 14,
         Closed = 15
@@ -205,10 +203,8 @@ namespace Taltevo.CommonTypes
 
 		[EnumMember]
 		[Description("Razor Pay")]
-		RazorPay = 21,
-        // Other names the parts use
-        Offline = Other
-    }
+		RazorPay = 21
+	}
 
 	[Serializable]
 	[DataContract(Namespace = "http://www.ordersvc.example")]

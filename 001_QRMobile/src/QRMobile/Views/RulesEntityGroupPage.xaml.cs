@@ -90,12 +90,12 @@ namespace QRMobile.Views
                         hRules.Content = ruleView;
                         hRules.BindingContext = new { Type = OMTypes.EntityType.Rule, Entity = RType };
 
-                        hSchedules.Content = factory.GetView(subject, OMTypes.RuleType.Schedule);
-                        hSchedules.BindingContext = new { Type = OMTypes.EntityType.Rule, Entity = OMTypes.RuleType.Schedule };
+                        hSchedules.Content = factory.GetView(subject, OMTypes.RuleType.Schedules);
+                        hSchedules.BindingContext = new { Type = OMTypes.EntityType.Rule, Entity = OMTypes.RuleType.Schedules };
                         hSchedules.IsEnabled = subject.Count.TotalScheduleCount > 0;
 
-                        hForms.Content = factory.GetView(subject, OMTypes.RuleType.Form);
-                        hForms.BindingContext = new { Type = OMTypes.EntityType.Rule, Entity = OMTypes.RuleType.Form };
+                        hForms.Content = factory.GetView(subject, OMTypes.RuleType.Forms);
+                        hForms.BindingContext = new { Type = OMTypes.EntityType.Rule, Entity = OMTypes.RuleType.Forms };
                         hForms.IsEnabled = subject.Count.TotalFormsCount > 0;
 
                         hTables.Content = factory.GetView(subject, OMTypes.RuleType.Table);
@@ -119,7 +119,7 @@ namespace QRMobile.Views
                         hNotif.BindingContext = new { Type = OMTypes.EntityType.Notification, Entity = RType };
 
                         hRF.Content = new RFView(subject);
-                        hRF.BindingContext = new { Type = OMTypes.EntityType.RF, Entity = RType };
+                        hRF.BindingContext = new { Type = OMTypes.EntityType.ReadersForum, Entity = RType };
                         hRF.IsEnabled = false;
                         foreach (var it in ruleEntityTab.Items.ToList())
                         {

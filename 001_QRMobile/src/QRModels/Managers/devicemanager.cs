@@ -21,7 +21,7 @@ namespace ObvoRio.VMImplememtation
         }
         public Taltevo.CommonTypes.DeviceIdiom GetIdiom()
         {
-            return DeviceIdiom.Phone;
+            return DeviceIdiom.Mobile;
         }
 
         public string GetPlatform()

@@ -49,14 +49,14 @@ namespace ObvoRio.ViewModels
         {
             get
             {
-                if (Model.SubjectID == 14 && Model.RuleType == RuleType.TABLE)
+                if (Model.SubjectID == 14 && Model.RuleType == RuleType.Table)
                 {
                     if (Model.RuleNo == "0")
                         return "PREAMBLE";
                     else
                         return "Article - " + Model.RuleNo;
                 }
-                else if (Model.RuleType == RuleType.SECTIONS)
+                else if (Model.RuleType == RuleType.Sec)
                     return "Section - " + Model.RuleNo;
                 else
                     return $"{Model.RuleType} - {Model.RuleNo}";

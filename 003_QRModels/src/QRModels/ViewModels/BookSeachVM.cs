@@ -15,8 +15,8 @@ namespace QRModels.ViewModels
 
         public IList<ArticleType> ATypes { get; set; } = new List<ArticleType>
         {
-            ArticleType.Books,
-            ArticleType.Combo
+            ArticleType.Book,
+            ArticleType.BookCombo
         };
 
         public BookSearchVM(ArticleType[] aTypes = null) : base("Brivetro's Books", null, false,40)

@@ -177,7 +177,7 @@ namespace QRModels.ViewModels
             {
                 if (Cart.DispatchMode == DispatchMode.StoreCollection)
                 {
-                    Cart.PaymentMode = PaymentMode.Offline;
+                    Cart.PaymentMode = PaymentMode.Other;
 
                 }
                 else
@@ -260,7 +260,7 @@ namespace QRModels.ViewModels
             Model.CartItems = model.CartItems;
             Cart.UpdateItems(Items.Select(i => i.Model).ToList());
             CouponResult = model.Coupon;
-            if(!string.IsNullOrEmpty(CouponCode) && model.Coupon.Status != CouponStatus.Valid)
+            if(!string.IsNullOrEmpty(CouponCode) && model.Coupon.Status != CouponStatus.Accepted)
             {
                 CartError = "Invalid Coupon Code";
             }

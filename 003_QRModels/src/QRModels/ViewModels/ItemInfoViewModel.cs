@@ -71,7 +71,7 @@ namespace QRModels.ViewModels
         {
             get
             {
-                return (Model.ItemClassSlim.ArticleType == ArticleType.Books || Model.ItemClassSlim.ArticleType == ArticleType.Software || Model.ItemClassSlim.ArticleType == ArticleType.Registers || Model.ItemClassSlim.ArticleType == ArticleType.Combo) && !Model.ItemClassSlim.IsSupplement;
+                return (Model.ItemClassSlim.ArticleType == ArticleType.Book || Model.ItemClassSlim.ArticleType == ArticleType.Software || Model.ItemClassSlim.ArticleType == ArticleType.Registers || Model.ItemClassSlim.ArticleType == ArticleType.BookCombo) && !Model.ItemClassSlim.IsSupplement;
             }
         }
 
@@ -193,7 +193,7 @@ namespace QRModels.ViewModels
         public bool HasEdition { 
             get
             {
-                return Model.ItemClassSlim.ArticleType == ArticleType.Books;
+                return Model.ItemClassSlim.ArticleType == ArticleType.Book;
             }
         }
 
@@ -209,11 +209,11 @@ namespace QRModels.ViewModels
         {
             get
             {
-               if( Model.ItemClassSlim.ArticleType ==  ArticleType.Books)
+               if( Model.ItemClassSlim.ArticleType ==  ArticleType.Book)
                     return "book";
 
 
-               if (Model.ItemClassSlim.ArticleType == ArticleType.Combo)
+               if (Model.ItemClassSlim.ArticleType == ArticleType.BookCombo)
                     return "combo";
 
 

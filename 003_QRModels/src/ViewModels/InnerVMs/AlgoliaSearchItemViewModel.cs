@@ -28,9 +28,9 @@ namespace ObvoRio.ViewModels
         public override bool IsForm { get; }
         public override bool IsOM => Entity == EntityType.OM;
         public override bool IsSchedule => false;
-        public override bool IsRF => Entity == EntityType.RF;
-        public override bool IsCL => Entity == EntityType.CL;
-        public bool ContentHasTitle => Entity != EntityType.RF;
+        public override bool IsRF => Entity == EntityType.ReadersForum;
+        public override bool IsCL => Entity == EntityType.CaseLaw;
+        public bool ContentHasTitle => Entity != EntityType.ReadersForum;
         public long? SubjectID => QR.Instance.Subjects.SingleOrDefault(s => s.Model.Abbr == innerVM?.Subject)?.Model.ID;
         public string Keyword => Model.keyword;
         public string ContentTitle => Utilities.StringExtensions.Truncate(Regex.Replace(Model._highlightResult.itemInfo.Title.Replace("<em>", string.Empty).Replace("</em>", string.Empty).Replace("\t", " "), "\\s+", " "), 200);
@@ -97,14 +97,14 @@ namespace ObvoRio.ViewModels
 
                     break;
 
-                case EntityType.CL:
+                case EntityType.CaseLaw:
 
                     var cls = await Services.OMS.GetCaseLawsForSubject(new CaseLawSearchCriteria { PID = PID });
                     innerVM = new CaseLawInfoViewModel(cls.Result.First());
 
                     break;
 
-                case EntityType.RF:
+                case EntityType.ReadersForum:
 
                     var rf = await Services.OMS.GetRFbyPID(PID);
                     innerVM = new ForumInfoViewModel(rf);

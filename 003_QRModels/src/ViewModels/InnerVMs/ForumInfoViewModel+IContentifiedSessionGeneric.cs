@@ -27,7 +27,7 @@ namespace ObvoRio.ViewModels
         public string ContentHeading => ShortTitle;
         public long ID => Model.ID;
         public long PID => Model.PID;
-        public EntityType Entity => EntityType.RF;
+        public EntityType Entity => EntityType.ReadersForum;
         public string ContentTitle => Utilities.StringExtensions.Truncate(Regex.Replace(Model.Title.Trim(), "\\s+", " "), 200);
         public string Key => $"RFPID{PID}";
         public string DaysAgo => new DateTime(Model.Year, Math.Max(Model.SNMonth ?? Model.UpdatedUTC.Month, 1), 1).Humanize();

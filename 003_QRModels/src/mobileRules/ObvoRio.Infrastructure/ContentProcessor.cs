@@ -24,18 +24,18 @@ namespace ObvoRio.Infrastructure
         private StreamFormat Format { get; set; }
 
        private readonly (string, EntityType?)[] RegisteredUris = new (string, EntityType?)[] {
-            ("https://www.rulesdesk.example/getdata/om/", EntityType.kOM),
-            ("https://www.rulesdesk.example/getdata/readersforum/", EntityType.kReadersForum),
-            ("https://www.rulesdesk.example/getdata/caselaw/", EntityType.kCaseLaw),
-            ("https://www.rulesdesk.example/getdata/rule/", EntityType.kRule),
+            ("https://www.rulesdesk.example/getdata/om/", EntityType.OM),
+            ("https://www.rulesdesk.example/getdata/readersforum/", EntityType.ReadersForum),
+            ("https://www.rulesdesk.example/getdata/caselaw/", EntityType.CaseLaw),
+            ("https://www.rulesdesk.example/getdata/rule/", EntityType.Rule),
             ("https://www.rulesdesk.example/getdata?", null),
             ("http://www.rulesdesk.example/getdata?", null),
             ("http://rulesdesk.example/getdata?", null),
             ("https://rulesdesk.example/getdata?", null),
-            ("garvivik://view/om/", EntityType.kOM),
-            ("garvivik://view/readersforum/", EntityType.kReadersForum),
-            ("garvivik://view/caselaw/", EntityType.kCaseLaw),
-           ("garvivik://view/rule/", EntityType.kRule) };
+            ("garvivik://view/om/", EntityType.OM),
+            ("garvivik://view/readersforum/", EntityType.ReadersForum),
+            ("garvivik://view/caselaw/", EntityType.CaseLaw),
+           ("garvivik://view/rule/", EntityType.Rule) };
 
        public ContentProcessor(StreamFormat format = StreamFormat.PDF, QRModels.ViewModels.ContentStyleOptions options = null, QRModels.ViewModels.PDFConversionOptions pdfOptions = null)
         {
@@ -65,10 +65,10 @@ namespace ObvoRio.Infrastructure
             var type = uriPart.Item2;
             string name = type switch
             {
-                EntityType.kOM => "data-om-id",
-                EntityType.kReadersForum => "data-rf-id",
-                EntityType.kCaseLaw => "data-cl-id",
-                EntityType.kRule => "data-rule-key",
+                EntityType.OM => "data-om-id",
+                EntityType.ReadersForum => "data-rf-id",
+                EntityType.CaseLaw => "data-cl-id",
+                EntityType.Rule => "data-rule-key",
                 _ => "data-om-id"
             };
 

@@ -115,7 +115,7 @@ public static async Task ShowSummaryPage(ShoppingCart cart)
             await MainThread.InvokeOnMainThreadAsync(() =>
             {
                 DispatchModes.Clear();
-                foreach (var m in dispatchModes.Where(dm => dm != DispatchMode.Unknown))
+                foreach (var m in dispatchModes.Where(dm => dm != DispatchMode.None))
                 {
                     DispatchModes.Add(new EnumItem
                     {

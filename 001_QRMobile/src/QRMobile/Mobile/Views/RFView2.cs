@@ -14,7 +14,7 @@ namespace QRMobile.Views
                 SubjectID = subject.Model.ID
             };
             this.Subject = subject.Name;
-            this.EType = EntityType.RegionForum;
+            this.EType = EntityType.ReadersForum;
         }
     }
 }

@@ -6,7 +6,7 @@ namespace QRMobile.Views
     {
         public OMPage()
         {
-            EType = EntityType.OfficeMemorandum;
+            EType = EntityType.OM;
             Title = "Office Memorandums";
         }
     }

@@ -10,7 +10,7 @@ namespace QRMobile.Views
         public OMStaticListPage(IList<OMInfoViewModel> oms)
         {
             StaticList = oms.Select(o => (IContent)o).ToList();
-            EType = EntityType.OfficeMemorandum;
+            EType = EntityType.OM;
             ShowSearch = false;
             IsBusy = false;
             Title = "Select OM";

@@ -74,19 +74,19 @@ namespace ObvoRio.ViewModels
                 QR.Instance.Logger.Error(ex, ex.Message);
             }
         }
-        public bool IsAnswered { get { return Model.Status == ClarificationStatus.ANSWERED; } }
+        public bool IsAnswered { get { return Model.Status == ClarificationStatus.Answered; } }
 
         public bool IsOverDue
         {
             get
             {
-                if (Model.Status != ClarificationStatus.SUBMITTED) return false;
+                if (Model.Status != ClarificationStatus.PendingApproval) return false;
                 return (DateTime.UtcNow.Date - Model.SubmissionDate).TotalDays > 7;
             }
         }
-        public bool IsDue { get { return Model.Status == ClarificationStatus.SUBMITTED; } }
+        public bool IsDue { get { return Model.Status == ClarificationStatus.PendingApproval; } }
 
-        public bool IsCat2 { get { return Model.period == (Pertainingperiods?)Pertainingperiods.CAT_II; } }
+        public bool IsCat2 { get { return Model.period == (Pertainingperiods?)Pertainingperiods.From2006to2015; } }
 
 
         public bool IsDueForApproval
@@ -94,7 +94,7 @@ namespace ObvoRio.ViewModels
             get
             {
                 var days = (DateTime.UtcNow - Model.SubmissionDate).TotalDays;
-                return Model.Status == ClarificationStatus.TERMINATED && days > 2;
+                return Model.Status == ClarificationStatus.Rejected && days > 2;
             }
         }
 
@@ -198,7 +198,7 @@ namespace ObvoRio.ViewModels
                 {
                     TicketNo = this.Model.TicketNo,
                     Reply = content.Reply,
-                    Format = DataFormat.HTML
+                    Format = DataFormat.Html
                 });
                 await RefreshModel();
             }
@@ -239,8 +239,8 @@ namespace ObvoRio.ViewModels
             {
                 switch(Model.SubscriptionScheme)
                 {
-                    case Taltevo.CommonTypes.AppSchemeType.BASIC:
-                    case Taltevo.CommonTypes.AppSchemeType.TRIAL: return true;
+                    case Taltevo.CommonTypes.AppSchemeType.Basic:
+                    case Taltevo.CommonTypes.AppSchemeType.Trial: return true;
                 }
                 return false;
             }

@@ -223,7 +223,7 @@ namespace QRModels.Interfaces
                 {
                     UID = uid,
                     BuildNumber = blItem.BuildNumber,
-                    Format = EBookFormat.CloudBook,
+                    Format = EBookFormat.AYR,
                     AccessStart = blItem.AccessStart.GetValueOrDefault(),
                     AccessEnd = blItem.AccessEnd.GetValueOrDefault(),
                     PassPhrase = blItem.PassPhrase,

@@ -32,7 +32,7 @@ namespace QRMobile.Views
             {
             this.Criteria = new ForumSearchCriteria() { Subject = subject.Name, SubjectID = subject.Model.ID};
             Subject = subject.Name;
-            EType = EntityType.Forum;
+            EType = EntityType.ReadersForum;
             }
         }
     }

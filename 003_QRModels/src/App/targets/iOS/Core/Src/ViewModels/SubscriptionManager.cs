@@ -94,13 +94,13 @@ namespace QRModels.ViewModels
 					return new FeatureAccessDetail{ IsEnabled = true, AllowSearch = true};
 				case OMTypes.EntityType.OM:
 					return AccessControl.OMAccess;
-				case OMTypes.EntityType.Result:
+				case OMTypes.EntityType.ReadersForum:
 					return AccessControl.RFAccess;
 				case OMTypes.EntityType.Clarification:
 					return AccessControl.CLAccess;
 				case OMTypes.EntityType.MCQ:
 					return AccessControl.MCQAccess;
-                case OMTypes.EntityType.Cloudbook:
+                case OMTypes.EntityType.Cloudbooks:
                     return AccessControl.CloudbooksAccess;
                 case OMTypes.EntityType.Rule:
 					if (rType != null)
