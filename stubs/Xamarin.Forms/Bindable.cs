@@ -124,6 +124,8 @@ namespace Xamarin.Forms
         internal void SetValueCore(BindableProperty property, object value, bool fromBinding)
         {
             value = ConvertTo(value, property.ReturnType, this);
+            // As Xamarin.Forms does, a bound value of the wrong type is skipped (a binding warning), not set.
+            if (fromBinding && value != null && !(Nullable.GetUnderlyingType(property.ReturnType) ?? property.ReturnType).IsInstanceOfType(value)) return;
             if (property.Validate != null && !property.Validate(this, value)) throw new ArgumentException($"Value is an invalid value for {property.PropertyName}", nameof(value));
             if (property.Coerce != null) value = property.Coerce(this, value);
             var s = GetSlot(property, true);

@@ -83,9 +83,10 @@ namespace QRMobile.Tests
             Assert.Contains("(HomePage) ==", signedIn);
             Assert.Contains("| 5 | Office Memorandums", signedIn); // the seed's five OMs, counted by the server
 
-            var next = RunApp("tap btnCancel", "show");
+            var next = RunApp("tap btnCancel", "show", "go OM", "tap btnFilter");
             Assert.DoesNotContain("(LoginPage)", next);
             Assert.Contains("| 3 | Case Laws", next);
+            Assert.Contains("| FR & SR", next); // a subject of seed.json, as QR.Initialize's subject search loaded it
         }
     }
 }
