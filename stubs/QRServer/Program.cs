@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using CalroVex.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using ObvoRio.Services;
 using OMTypes;
 using QRModels.Services;
 using QRServer;
@@ -1052,16 +1053,3 @@ app.MapGet("/files/ebook/{uid}.pdf", (HttpContext c, string uid) => Reply(() =>
 
 Console.WriteLine($"QRServer: {seed.Subjects.Count} subjects, {seed.OMs.Count} OMs, {seed.CaseLaws.Count} case laws, {seed.Forums.Count} queries, {seed.Rules.Count} rules, {seed.MCQs.Count} MCQs, {seed.Books.Count} books, {seed.EBooks.Count} e-books, {seed.Plans.Count} plans; listening on {urls}");
 app.Run();
-
-// ---------------------------------------------------------------- result shapes the client's services read
-
-class SessionData
-{
-    public AppSubscription Subscription { get; set; }
-    public IList<SubjectwiseCount> SubjectwiseCount { get; set; }
-    public IList<OMInfo> NewOMList { get; set; }
-    public string[] Consumables { get; set; }
-    public IList<LicenceInfo> Licences { get; set; }
-    public UserDetail UserDetail { get; set; }
-    public DeviceInfo DeviceInfo { get; set; }
-}

@@ -19,16 +19,6 @@ using System.Collections;
 
 namespace ObvoRio.Services
 {
-    public class SessionData
-    {
-        public AppSubscription Subscription { get; set; }
-        public IList<SubjectwiseCount> SubjectwiseCount { get; set; }
-        public IList<OMInfo> NewOMList { get; set; }
-        public string[] Consumables { get; set; }
-        public IList<LicenceInfo> Licences { get; set; }
-        public UserDetail UserDetail { get; set; }
-        public DeviceInfo DeviceInfo { get; set; }
-    }
     public class AppSessionService : ClientServiceBase, ISessionService
     {
         public AppSessionService(IDevice device, ILoggingService logger, IDispatcher dispatcher, IQREnvironment env, string url = null)
