@@ -96,6 +96,7 @@ namespace QRModels.ViewModels
 					return AccessControl.OMAccess;
 				case OMTypes.EntityType.ReadersForum:
 					return AccessControl.RFAccess;
+				case OMTypes.EntityType.CaseLaw:
 				case OMTypes.EntityType.Clarification:
 					return AccessControl.CLAccess;
 				case OMTypes.EntityType.MCQ:
