@@ -124,6 +124,12 @@ namespace ObvoRio.ViewModels
                         Items.AddRange(found);
                         _hasMore = found.Count >= FetchCount;
                     }
+                    else
+                    {
+                        var list = found.ToList(); // a static search may answer with Items itself
+                        Items.Clear();
+                        Items.AddRange(list);
+                    }
                     if (IsContinuousFetch && _hasMore && !IsStatic) PageIndex++;
                     else break;
                 } while (true);
