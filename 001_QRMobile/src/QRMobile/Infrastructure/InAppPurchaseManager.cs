@@ -134,20 +134,19 @@ namespace QRMobile.Infrastructure
             {
                 Plans = plans;
                 InappPurchaseHandle = handle;
-                RefreshUpgradePlans();
             }
 
             public IList<AppSchemeInfoViewModel> Plans { get; }
 
             public SubscriptionPurchaseHandle InappPurchaseHandle { get; }
 
-            public IList<AppSchemeInfoViewModel> UpgradePlans { get; private set; }
+            public IList<AppSchemeInfoViewModel> UpgradePlans
+                => Plans.Where(p => GetScheme(SubscriptionManager.Instance.Scheme)?.CanUpgrade(p) ?? true).ToList();
 
             public bool UpgradePlansAvailable => UpgradePlans.Any();
 
-            /// <summary>Picks the plans above the current one again, after the subscription changed.</summary>
-            public void RefreshUpgradePlans()
-                => UpgradePlans = Plans.Where(p => GetScheme(SubscriptionManager.Instance.Scheme)?.CanUpgrade(p) ?? true).ToList();
+            /// <summary>Nothing to do: UpgradePlans follows the current plan each time it is read.</summary>
+            public void RefreshUpgradePlans() { }
 
             public AppSchemeInfoViewModel GetScheme(int? schemeType)
                 => Plans.FirstOrDefault(p => p.Model.GetSchemeType() == schemeType);
