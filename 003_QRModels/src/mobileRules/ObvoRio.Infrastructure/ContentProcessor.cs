@@ -123,7 +123,7 @@ namespace ObvoRio.Infrastructure
             if(wordsToHilight == null) { 
                 var (data, decrypt2) = await QR.Instance.Plugins.ContentCache.GetContent(contentvm, StreamFormat.PDF);
                 decrypt = decrypt2;
-                if (data != null)
+                if (data?.Length > 0) // the cache answers an empty array when it holds nothing
                 {
                     contentvm.CheckAccess(action, true);
                     await contentvm.RefreshMetaData();
