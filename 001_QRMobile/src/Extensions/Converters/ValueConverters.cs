@@ -103,6 +103,23 @@ namespace QRMobile.Helpers
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => null;
     }
 
+    /// <summary>The colour of a query's status: answered green, rejected red, waiting on the customer orange, else in progress.</summary>
+    public class TeldaLiaStatusToColor : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            switch (value as QRTypes.ClarificationStatus?)
+            {
+                case QRTypes.ClarificationStatus.Answered: return Color.Green;
+                case QRTypes.ClarificationStatus.Rejected: return Color.IndianRed;
+                case QRTypes.ClarificationStatus.ReadyForCustomerReply: return Color.DarkOrange;
+                default: return Color.SteelBlue;
+            }
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => null;
+    }
+
     /// <summary>A plan number shown as the plan's name.</summary>
     public class AppSchemeToNameConverter : PlanToNameConverter
     {
