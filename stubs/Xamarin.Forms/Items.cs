@@ -81,13 +81,14 @@ namespace Xamarin.Forms
         readonly Dictionary<object, Element> views = new Dictionary<object, Element>();
         public ItemViewCache(Element owner) { this.owner = owner; }
 
-        public Element Get(object item, DataTemplate template)
+        /// <summary>The view for an item; <paramref name="context"/>, when given, binds it instead of the key (a group header binds to its group).</summary>
+        public Element Get(object item, DataTemplate template, object context = null)
         {
             var key = item ?? this;
             lock (views)
             {
                 if (views.TryGetValue(key, out var v)) return v;
-                v = DataTemplate.Materialize(template, item, owner);
+                v = DataTemplate.Materialize(template, context ?? item, owner);
                 views[key] = v;
                 if (v != null) owner.AddLogicalChild(v);
                 return v;
@@ -160,7 +161,7 @@ namespace Xamarin.Forms
             {
                 if (Grouped && entry is IEnumerable group && !(entry is string))
                 {
-                    list.Add(new ShownItem { Group = entry, Item = entry, IsGroupHeader = true, View = GroupHeaderTemplate_ == null ? null : Cache.Get(new GroupKey(entry), GroupHeaderTemplate_) });
+                    list.Add(new ShownItem { Group = entry, Item = entry, IsGroupHeader = true, View = GroupHeaderTemplate_ == null ? null : Cache.Get(new GroupKey(entry), GroupHeaderTemplate_, entry) });
                     foreach (var item in group.Cast<object>().ToList()) list.Add(new ShownItem { Group = entry, Item = item, View = Cache.Get(item, ItemTemplate) });
                 }
                 else list.Add(new ShownItem { Item = entry, View = Cache.Get(entry, ItemTemplate) });
