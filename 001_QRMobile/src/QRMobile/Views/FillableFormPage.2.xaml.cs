@@ -1,7 +1,15 @@
 using QRMobile.Helpers;
 using QRModels.ViewModels;
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using ObvoRio.Infrastructure;
+using ObvoRio.ViewModels;
+using Taltevo.CommonTypes;
+using Telerik.XamarinForms.Common.DataAnnotations;
 using Telerik.XamarinForms.Input;
 using Telerik.XamarinForms.Input.DataForm;
 using static Utilities.SPForm;
@@ -21,9 +29,18 @@ namespace QRMobile.Views
         {
             await MainThread.InvokeOnMainThreadAsync(() =>
             {
+                var fieldsProvider = new SPFormFieldsProvider();
+                foreach (var field in Form.Fields.Where(f => f.Model.IsVisible))
+                    fieldsProvider.EntityProperties.Add(new FormFieldEntityProperty(field, new EntityPropertyMetadata
+                    {
+                        Header = field.Model.Title,
+                        PlaceholderText = field.Model.PlaceholderText,
+                        GroupName = field.Model.Group,
+                        Validator = new FieldValidator(field.Model)
+                    }));
                 var dataForm = new RadDataForm
                 {
-                    MetadataProvider = new SPFormFieldsProvider(),
+                    MetadataProvider = fieldsProvider,
                     PropertyDataSourceProvider = new SPFormDataSourceProvider(Form),
                     Source = Form,
                     ValidationMode = ValidationMode.Explicit,
@@ -81,9 +98,84 @@ namespace QRMobile.Views
             } );
         }
 
-        private void btnDownloadForm_Clicked()
+        private async void Form_OnMetadataChanged(IList<(FormField, IList<string>)> obj)
         {
-            Form.RefreshCommand.Execute(null);
+            await MainThread.InvokeOnMainThreadAsync(() =>
+            {
+                DataForm.Source = null;
+                DataForm.Reload();
+                DataForm.Source = Form;
+            });
+        }
+
+        private async void DataForm_FormValidationCompleted(object sender, FormValidationCompletedEventArgs e)
+        {
+            try
+            {
+                if (e.IsValid)
+                {
+                    IsBusy = true;
+
+                    var path = Plugins.FilePathProvider.GetTempPath($"form-{DateTime.UtcNow.Ticks}.pdf");
+                    Form.WriteProfile();
+                    var data = Form.SaveFormData();
+                    await File.WriteAllBytesAsync(path, data);
+                    await Task.Factory.StartNew(async () =>
+                    {
+                        await this.Services.Utils.LogFeatureAccess(new AppFeatrureAccessRequest
+                        {
+                            AccessUtc = DateTime.UtcNow,
+                            FeatureName = "Fillable Forms",
+                            UserEmail = SessionManager.Instance.AccountInfo.EmailAddress,
+                            FeatureContent = JsonConvert.SerializeObject(new FeatureContext { Title = Form.Form.Title })
+                        });
+                        
+                    });
+                    await MainThread.InvokeOnMainThreadAsync(async () =>
+                    {
+                        IsBusy = false;
+                        await Launcher.OpenAsync(new OpenFileRequest
+                        {
+                            File = new ReadOnlyFile(path),
+                            Title = ((BaseViewModel)Form).Title
+                        });
+                    });
+
+                }
+                else
+                {
+                    QR.Instance.Alert.Error("Error", "Form has errors. Please correct the errors");
+                }
+
+            }
+            catch (Exception exception)
+            {
+                QR.Instance.Alert.Error("Error", exception.Message);
+                ((BaseViewModel)QR.Instance).Logger.Error(exception, exception.Message);
+            }
+        }
+
+        private void btnDownloadForm_Clicked(object sender, EventArgs e)
+        {
+            if (DataForm == null)
+                Form.RefreshCommand.Execute(null);
+            else
+                DataForm.ValidateAll();
+        }
+
+        /// <summary>Checks a value as the form field itself does (required, pattern, rule).</summary>
+        sealed class FieldValidator : IPropertyValidator
+        {
+            readonly FormField field;
+            public FieldValidator(FormField field) { this.field = field; }
+            public string NegativeFeedback { get; private set; }
+            public string PositiveFeedback => null;
+            public bool Validate(object value)
+            {
+                if (field.IsRequired && string.IsNullOrWhiteSpace(value?.ToString())) { NegativeFeedback = "This field is required."; return false; }
+                try { field.Validate(value); NegativeFeedback = null; return true; }
+                catch (Exception e) { NegativeFeedback = string.IsNullOrEmpty(e.Message) ? "The value is not valid." : e.Message; return false; }
+            }
         }
     }
 

@@ -9,8 +9,11 @@ namespace QRMobile.Views
   [XamlCompilation(XamlCompilationOptions.Compile)]
   public partial class FillableFormPage : ContentPageBase
   {
-    private sealed partial class DropdownFieldTemplate
+    private sealed partial class SelectFormFieldTemplate
     {
+      internal object[] parentValues;
+      internal FillableFormPage root;
+
       internal object LoadDataTemplate()
       {
         var cell = new ListViewTemplateCell();

@@ -6,7 +6,14 @@ namespace QRMobile.Views {
 
     public partial class FillableFormPage : ContentPageBase {
 
-        private sealed partial class jl {
+        private FillableFormPage page;
+        private ContentView badgeView;
+        private ScrollView contentView;
+        private Telerik.XamarinForms.Input.RadButton btnDownloadForm;
+
+        private sealed partial class DateFormFieldTemplate {
+            internal object[] parentValues;
+            internal FillableFormPage root;
 
             internal object LoadDataTemplate() {
                 var cell = new listView.ListViewTemplateCell();
@@ -71,6 +78,64 @@ namespace QRMobile.Views {
 
                 return null;
             }
+        }
+
+        private sealed partial class TextFormFieldTemplate {
+            internal object[] parentValues;
+            internal FillableFormPage root;
+
+            internal object LoadDataTemplate() {
+                var entry = new Telerik.XamarinForms.Input.RadEntry();
+                entry.SetBinding(Telerik.XamarinForms.Input.RadEntry.TextProperty, "Value");
+                return FieldCell(entry, parentValues);
+            }
+        }
+
+        private sealed partial class BoolFormFieldTemplate {
+            internal object[] parentValues;
+            internal FillableFormPage root;
+
+            internal object LoadDataTemplate() {
+                var checkBox = new Telerik.XamarinForms.Primitives.RadCheckBox();
+                checkBox.SetBinding(Telerik.XamarinForms.Primitives.RadCheckBox.IsCheckedProperty, "Checked");
+                return FieldCell(checkBox, parentValues);
+            }
+        }
+
+        private sealed partial class NumericFormFieldTemplate {
+            internal object[] parentValues;
+            internal FillableFormPage root;
+
+            internal object LoadDataTemplate() {
+                var entry = new Entry { Keyboard = Keyboard.Numeric };
+                entry.SetBinding(Entry.TextProperty, "NumValue");
+                return FieldCell(entry, parentValues);
+            }
+        }
+
+        /// <summary>A field's cell: its title with "* (Required)" or "(Optional)", and its editor below.</summary>
+        static listView.ListViewTemplateCell FieldCell(View editor, object[] parentValues) {
+            object notConverter = null;
+            foreach (var parent in parentValues ?? new object[0])
+                if (parent is VisualElement element && element.Resources != null && element.Resources.TryGetValue("Not", out notConverter))
+                    break;
+            if (notConverter == null)
+                Application.Current?.Resources?.TryGetValue("Not", out notConverter);
+
+            var title = new Label();
+            title.SetBinding(Label.TextProperty, "Model.Title");
+            var required = new Label { Text = "* (Required)", TextColor = Color.Red, LineBreakMode = LineBreakMode.WordWrap, FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)) };
+            required.SetBinding(VisualElement.IsVisibleProperty, "Model.IsRequired");
+            var optional = new Label { Text = "(Optional)", TextColor = Color.Gray, FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)) };
+            optional.SetBinding(VisualElement.IsVisibleProperty, new Binding("Model.IsRequired", converter: notConverter as IValueConverter));
+            var header = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { title, required, optional } };
+            Grid.SetRow(header, 0);
+
+            var editorLayout = new StackLayout { Children = { editor } };
+            Grid.SetRow(editorLayout, 1);
+
+            var grid = new Grid { Padding = new Thickness(2D), RowDefinitions = { new RowDefinition(), new RowDefinition() }, Children = { header, editorLayout } };
+            return new listView.ListViewTemplateCell { View = grid };
         }
     }
 }
