@@ -3,39 +3,6 @@ namespace QRMobile.Tests
     /// <summary>The account jobs, typed into the app's own pages against the replacement server.</summary>
     public class AccountJobTests : HostTest
     {
-        const string Email = "ravi@example.com";
-
-        static string Register(AppRun app, string name = "Ravi Kumar")
-        {
-            app.Do("tap SIGN UP");
-            app.Do("type Title Mr.");
-            if (name != null) app.Do("type Name " + name);
-            app.Do("type EmailAddress " + Email);
-            app.Do("type Password secret123");
-            app.Do("type ConfirmPassword secret123");
-            app.Do("tap TermsAccepted");
-            return app.Do("tap Send Confirmation Email");
-        }
-
-        /// <summary>Registers, signs in and leaves the mobile check for later: the home page.</summary>
-        static AppRun SignedIn(AppRun app, string password = "secret123")
-        {
-            Register(app);
-            app.Do("answer OK");
-            LogIn(app, password);
-            var home = app.Do("tap btnCancel");
-            Assert.Contains("(HomePage) ==", home);
-            if (home.Contains("ALERT Update Available")) app.Do("answer No"); // the server offers a newer version
-            return app;
-        }
-
-        static string LogIn(AppRun app, string password)
-        {
-            app.Do("type txtLogin " + Email);
-            app.Do("type txtPwd " + password);
-            return app.Do("tap LOG IN");
-        }
-
         [Fact]
         public void Register_reports_an_empty_field_stores_the_user_and_refuses_the_same_email()
         {

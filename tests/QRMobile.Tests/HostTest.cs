@@ -92,6 +92,39 @@ namespace QRMobile.Tests
 
         protected int ServerLines(string text) { lock (serverOutput) return serverOutput.Count(l => l.Contains(text)); }
 
+        protected const string Email = "ravi@example.com";
+
+        protected static string Register(AppRun app, string name = "Ravi Kumar")
+        {
+            app.Do("tap SIGN UP");
+            app.Do("type Title Mr.");
+            if (name != null) app.Do("type Name " + name);
+            app.Do("type EmailAddress " + Email);
+            app.Do("type Password secret123");
+            app.Do("type ConfirmPassword secret123");
+            app.Do("tap TermsAccepted");
+            return app.Do("tap Send Confirmation Email");
+        }
+
+        /// <summary>Registers, signs in and leaves the mobile check for later: the home page.</summary>
+        protected static AppRun SignedIn(AppRun app, string password = "secret123")
+        {
+            Register(app);
+            app.Do("answer OK");
+            LogIn(app, password);
+            var home = app.Do("tap btnCancel");
+            Assert.Contains("(HomePage) ==", home);
+            if (home.Contains("ALERT Update Available")) app.Do("answer No"); // the server offers a newer version
+            return app;
+        }
+
+        protected static string LogIn(AppRun app, string password)
+        {
+            app.Do("type txtLogin " + Email);
+            app.Do("type txtPwd " + password);
+            return app.Do("tap LOG IN");
+        }
+
         protected sealed class AppRun : IDisposable
         {
             readonly Process app;
@@ -120,12 +153,25 @@ namespace QRMobile.Tests
                     {
                         var text = output.ToString();
                         var start = text.IndexOf("> " + command + Environment.NewLine, from, StringComparison.Ordinal);
-                        var end = start < 0 ? -1 : text.IndexOf("> show" + Environment.NewLine, start, StringComparison.Ordinal);
+                        var end = start < 0 ? -1 : text.IndexOf("> show" + Environment.NewLine, start + command.Length + 2, StringComparison.Ordinal);
                         if (end >= 0) return text.Substring(start, end - start);
                     }
                     Thread.Sleep(50);
                 }
                 throw new TimeoutException("no screen after: " + command);
+            }
+
+            /// <summary>Shows the screen again until it holds this text (a page that loads after a delay).</summary>
+            public string WaitFor(string text)
+            {
+                var screen = string.Empty;
+                for (var tries = 0; tries < 60; tries++)
+                {
+                    screen = Do("show");
+                    if (screen.Contains(text)) return screen;
+                    Thread.Sleep(500);
+                }
+                throw new TimeoutException("never shown: " + text + "\n" + screen);
             }
 
             public void Dispose()
