@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using UglyToad.PdfPig;
 
 namespace QRMobile.Tests
@@ -8,7 +9,7 @@ namespace QRMobile.Tests
     public class FormJobTests : HostTest
     {
         [Fact]
-        public void A_form_from_the_server_is_checked_then_written_to_a_pdf_with_the_typed_values()
+        public void A_form_from_the_server_applies_its_rules_then_writes_a_pdf_with_the_typed_values()
         {
             using var app = SignedIn(OpenApp());
             app.Do("go Forms");
@@ -18,7 +19,11 @@ namespace QRMobile.Tests
             app.Do("answer OK");
             app.Do("type name Ravi Kumar");
             app.Do("type designation Section Officer");
+            app.Do("type days 40"); // the form's rule: a reason is required for leave over 30 days
+            Assert.Matches(@"reason Entry """".*\r?\n\s*Label ""This field is required.""", app.Do("tap Download Form"));
+            app.Do("answer OK");
             app.Do("type days 5");
+            Thread.Sleep(1000); // the form re-reads its rules half a second after a change
             var path = Regex.Match(app.Do("tap Download Form"), @"OPEN FILE (\S+\.pdf)").Groups[1].Value;
             using var pdf = PdfDocument.Open(path);
             var text = string.Concat(pdf.GetPages().Select(p => p.Text));
