@@ -597,6 +597,12 @@ namespace Xamarin.Forms
 
 namespace Xamarin.Forms.Internals
 {
+    /// <summary>What the XAML compiler's output sets on a template: the function that makes its content.</summary>
+    public interface IDataTemplate
+    {
+        Func<object> LoadTemplate { get; set; }
+    }
+
     /// <summary>A setter value naming a dynamic resource key.</summary>
     public class DynamicResource
     {

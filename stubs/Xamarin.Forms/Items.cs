@@ -8,14 +8,15 @@ using System.Windows.Input;
 
 namespace Xamarin.Forms
 {
-    public class ElementTemplate
+    public class ElementTemplate : Internals.IDataTemplate
     {
-        readonly Func<object> loadTemplate;
+        Func<object> loadTemplate;
         readonly List<(BindableProperty p, object v, bool binding)> values = new List<(BindableProperty, object, bool)>();
         internal ElementTemplate() { }
         internal ElementTemplate(Func<object> loadTemplate) { this.loadTemplate = loadTemplate ?? throw new ArgumentNullException(nameof(loadTemplate)); }
         internal ElementTemplate(Type type) : this(() => Activator.CreateInstance(type)) { }
         internal Func<object> LoadTemplate => loadTemplate;
+        Func<object> Internals.IDataTemplate.LoadTemplate { get => loadTemplate; set => loadTemplate = value; }
 
         public object CreateContent()
         {

@@ -13,12 +13,12 @@ namespace QRMobile.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FillableFormPage : ContentPageBase
     {
-        FillableFormViewModel  viewModel => Form;
+        FillableFormViewModel  viewModel;
         public FillableFormPage(Taltevo.CommonTypes.Types.FillableForm form)
         {
             InitializeComponent();
 
-            BindingContext = Form = new FillableFormViewModel(form);
+            BindingContext = Form = viewModel = new FillableFormViewModel(form);
             Form.OnInitialized = AddFormToUi;
             Form.RefreshCommand.Execute(null);
         }
@@ -63,19 +63,24 @@ namespace QRMobile.Views
             Shell.SetTitleView(this, titleGrid);
 
             // Field templates
-            var textFormField = new DataTemplate(new TextFormFieldTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+            var textFormField = new DataTemplate();
+            ((IDataTemplate)textFormField).LoadTemplate = new TextFormFieldTemplate { parentValues = new object[] { textFormField, this }, root = this }.LoadDataTemplate;
             Resources.Add("TextFormField", textFormField);
 
-            var boolFormField = new DataTemplate(new BoolFormFieldTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+            var boolFormField = new DataTemplate();
+            ((IDataTemplate)boolFormField).LoadTemplate = new BoolFormFieldTemplate { parentValues = new object[] { boolFormField, this }, root = this }.LoadDataTemplate;
             Resources.Add("BoolFormField", boolFormField);
 
-            var numericFormField = new DataTemplate(new NumericFormFieldTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+            var numericFormField = new DataTemplate();
+            ((IDataTemplate)numericFormField).LoadTemplate = new NumericFormFieldTemplate { parentValues = new object[] { numericFormField, this }, root = this }.LoadDataTemplate;
             Resources.Add("NumericFormField", numericFormField);
 
-            var selectFormField = new DataTemplate(new SelectFormFieldTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+            var selectFormField = new DataTemplate();
+            ((IDataTemplate)selectFormField).LoadTemplate = new SelectFormFieldTemplate { parentValues = new object[] { selectFormField, this }, root = this }.LoadDataTemplate;
             Resources.Add("SelectFormField", selectFormField);
 
-            var dateFormField = new DataTemplate(new DateFormFieldTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+            var dateFormField = new DataTemplate();
+            ((IDataTemplate)dateFormField).LoadTemplate = new DateFormFieldTemplate { parentValues = new object[] { dateFormField, this }, root = this }.LoadDataTemplate;
             Resources.Add("DateFormField", dateFormField);
 
             var formFieldSelector = new FormFieldDataTemplateSelector
@@ -83,8 +88,7 @@ namespace QRMobile.Views
                 BooleanTemplate = boolFormField,
                 DropDownTemplate = selectFormField,
                 NumberTemplate = numericFormField,
-                TextTemplate = textFormField,
-                DateTemplate = dateFormField
+                TextTemplate = textFormField
             };
             Resources.Add("FFSelector", formFieldSelector);
 
