@@ -287,9 +287,11 @@ namespace Xamarin.Forms.Xaml
             object instance;
             var targetTypeAttr = el.Attribute("TargetType")?.Value;
             var ctor = type.GetConstructor(Type.EmptyTypes);
+            var arguments = el.Elements().FirstOrDefault(c => IsX(c.Name.Namespace) && c.Name.LocalName == "Arguments");
             try
             {
-                if (ctor != null) instance = ctor.Invoke(null);
+                if (arguments != null) instance = CreateWithArguments(type, ChildElements(arguments).Select(c => Create(c, null)).ToArray(), el);
+                else if (ctor != null) instance = ctor.Invoke(null);
                 else if (type.GetConstructor(new[] { typeof(Type) }) != null)
                     instance = Activator.CreateInstance(type, targetTypeAttr != null ? ResolveTypeName(targetTypeAttr, el) : targetTypes.LastOrDefault() ?? typeof(BindableObject));
                 else if (type.GetConstructor(new[] { typeof(ItemsLayoutOrientation) }) != null)
@@ -300,6 +302,19 @@ namespace Xamarin.Forms.Xaml
             Populate(instance, el);
             if (instance is IMarkupExtension me && !(instance is BindingBase)) return me.ProvideValue(new ServiceProvider(this, null, null));
             return instance;
+        }
+
+        /// <summary>x:Arguments: the constructor whose leading parameters take the arguments, the rest left at their defaults.</summary>
+        object CreateWithArguments(Type type, object[] args, XElement el)
+        {
+            foreach (var c in type.GetConstructors())
+            {
+                var ps = c.GetParameters();
+                if (ps.Length < args.Length || ps.Skip(args.Length).Any(p => !p.IsOptional)) continue;
+                if (args.Where((a, i) => a != null && !ps[i].ParameterType.IsInstanceOfType(a)).Any()) continue;
+                return c.Invoke(args.Concat(ps.Skip(args.Length).Select(p => p.DefaultValue)).ToArray());
+            }
+            throw Error(el, $"{type.FullName} has no constructor for the x:Arguments given");
         }
 
         object CreateArray(XElement el)
