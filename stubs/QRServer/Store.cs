@@ -169,6 +169,12 @@ public class Store
         TotalLatestRFCount = Seed.Forums.Count(f => f.SubjectID == s.ID && !f.IsDeleted),
         TotalValidRuleCount = LatestRules().Count(r => r.SubjectID == s.ID && !IsAct(r)),
         TotalValidActCount = LatestRules().Count(r => r.SubjectID == s.ID && IsAct(r)),
+        TotalScheduleCount = LatestRules().Count(r => r.SubjectID == s.ID && r.RuleType == RuleType.Schedules),
+        TotalFormsCount = LatestRules().Count(r => r.SubjectID == s.ID && r.RuleType == RuleType.Forms),
+        TotalTablesCount = LatestRules().Count(r => r.SubjectID == s.ID && r.RuleType == RuleType.Table),
+        TotalIllustrationCount = LatestRules().Count(r => r.SubjectID == s.ID && r.RuleType == RuleType.Illustration),
+        TotalAppendixCount = LatestRules().Count(r => r.SubjectID == s.ID && r.RuleType == RuleType.Appendix),
+        TotalAnnexureCount = LatestRules().Count(r => r.SubjectID == s.ID && r.RuleType == RuleType.Annexure),
     }).ToList();
 
     /// <summary>OMs issued in the last 30 days of the newest one: the "new" list of a session.</summary>

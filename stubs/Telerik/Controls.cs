@@ -84,7 +84,7 @@ namespace Telerik.XamarinForms.Input
         public PickerPopupSelectorSettings SelectorSettings { get => (PickerPopupSelectorSettings)GetValue(SelectorSettingsProperty); set => SetValue(SelectorSettingsProperty, value); }
         public bool IsOpen { get => (bool)GetValue(IsOpenProperty); set => SetValue(IsOpenProperty, value); }
         public ICommand ToggleCommand { get; }
-        public DataTemplate PlaceholderTemplate { get; set; }
+        public ControlTemplate PlaceholderTemplate { get; set; }
         public DataTemplate SelectedItemTemplate { get; set; }
         public Style PlaceholderLabelStyle { get; set; }
         public double ItemLength { get; set; }

@@ -398,6 +398,12 @@ namespace Xamarin.Forms
             return $"{name}{type}{(text != null ? " " + Q(text) : "")}{(cmd ? " (tap)" : tap)}{disabled}";
         }
 
+        static string Link(WebViewSource src, string text) => src is HtmlWebViewSource h
+            ? Regex.Matches(h.Html ?? "", "<a\\s[^>]*href\\s*=\\s*[\"']([^\"']*)[\"'][^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase)
+                .Where(m => Regex.Replace(System.Net.WebUtility.HtmlDecode(Regex.Replace(m.Groups[2].Value, "<[^>]+>", " ")), "\\s+", " ").Trim() == text)
+                .Select(m => System.Net.WebUtility.HtmlDecode(m.Groups[1].Value)).FirstOrDefault()
+            : null;
+
         static string WebText(WebViewSource src)
         {
             if (src is UrlWebViewSource u) return u.Url;
@@ -519,6 +525,8 @@ namespace Xamarin.Forms
         static void Tap(Application app, string target, TextWriter output)
         {
             var e = Find(Reachable(app, true), target, x => !(x is Page));
+            if (e == null && Reachable(app, true).OfType<WebView>().Select(w => (w, href: Link(w.Source, target))).FirstOrDefault(l => l.href != null) is var (web, link) && web != null)
+            { web.SendNavigating(link); return; } // a link in a page: the web view's Navigating, as a touch on it
             if (e == null) { output.WriteLine($"(nothing to tap: {target})"); return; }
             if (!Enabled(e)) { output.WriteLine($"({target} is disabled)"); return; }
             switch (e)

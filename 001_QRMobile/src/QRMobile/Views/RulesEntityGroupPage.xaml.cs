@@ -126,6 +126,7 @@ namespace QRMobile.Views
                             if (!it.IsEnabled)
                                 ruleEntityTab.Items.Remove(it);
                             (it.Content as EntityListView2)?.Refresh();
+                            (it.Content as EntityListView)?.Refresh();
                         }
 
                         await Task.Delay(2000);

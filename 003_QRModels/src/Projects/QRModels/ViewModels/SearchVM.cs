@@ -52,6 +52,7 @@ namespace ObvoRio.ViewModels
                 if (o is TCriteria criteria) Criteria = criteria;
                 await Search();
             });
+            LoadMoreCommand = new QRDelegateCommand(async o => await LoadMore());
         }
 
         public TCriteria Criteria { get; set; }
@@ -63,6 +64,7 @@ namespace ObvoRio.ViewModels
         public int PageIndex { get; private set; } = 1;
         public int Count => Items.Count;
         public ICommand SearchCommand { get; }
+        public ICommand LoadMoreCommand { get; }
 
         public string Keyword
         {
