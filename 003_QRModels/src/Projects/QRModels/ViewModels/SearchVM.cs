@@ -156,7 +156,7 @@ namespace ObvoRio.ViewModels
             {
                 var page = new PageInfo { FetchCount = FetchCount, PageIndex = PageIndex };
                 sc.SetPageInfo(page);
-                if (!string.IsNullOrWhiteSpace(Keyword)) sc.Keyword = Keyword;
+                if (Keyword != null) sc.Keyword = Keyword; // once typed, even when cleared
             }
         }
     }
