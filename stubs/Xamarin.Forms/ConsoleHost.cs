@@ -518,7 +518,9 @@ namespace Xamarin.Forms
 
         static void Tap(Application app, string target, TextWriter output)
         {
-            var e = Find(Reachable(app, true), target, x => !(x is Page));
+            var nth = Regex.Match(target, @"^(.+) #(\d+)$"); // "tap Quiz #2": the second of the same name or text, as in list rows
+            var e = !nth.Success ? Find(Reachable(app, true), target, x => !(x is Page)) : Reachable(app, true).Where(x => !(x is Page) && (x.StyleId == nth.Groups[1].Value
+                || string.Equals(Label(x)?.Trim().Trim('[', ']'), nth.Groups[1].Value, StringComparison.OrdinalIgnoreCase))).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1);
             if (e == null) { output.WriteLine($"(nothing to tap: {target})"); return; }
             if (!Enabled(e)) { output.WriteLine($"({target} is disabled)"); return; }
             switch (e)

@@ -148,6 +148,7 @@ namespace Xamarin.Forms
             if (o is INotifyCollectionChanged oc) oc.CollectionChanged -= OnCollectionChanged;
             if (n is INotifyCollectionChanged nc) nc.CollectionChanged += OnCollectionChanged;
             Cache.Clear();
+            if (this is CarouselView cv && cv.CurrentItem == null && n?.Cast<object>().FirstOrDefault() is object first) cv.CurrentItem = first; // shows its first item, as Xamarin.Forms does
         }
 
         void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) { if (e.Action == NotifyCollectionChangedAction.Reset || e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace) Cache.Clear(); }

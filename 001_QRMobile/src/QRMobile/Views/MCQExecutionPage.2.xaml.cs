@@ -30,7 +30,8 @@ namespace QRMobile.Views
             public string TitleX => "MCQ - " + SubjectVM.Name + " - " + ModeStr;
 
             public IMCQSubject SubjectVM { get; set; }
-            public IList<MCQInfoMiniVM> Questions { get; set; }            
+            private IList<MCQInfoMiniVM> _questions;
+            public IList<MCQInfoMiniVM> Questions { get => _questions; set => SetProperty(ref _questions, value); }
             
             public Mode Mode { get; set; }
             public string ModeStr => Mode.ToString() + " Mode" ;

@@ -69,7 +69,7 @@ namespace QRMobile.Views
 
                     if (val != null)
                     {
-                        lastMcq = this.Questions.FirstOrDefault(q => String.Equals(q.Model.PID, val));
+                        lastMcq = this.Questions.FirstOrDefault(q => String.Equals(q.Model.PID?.ToString(), val));
                     }
                 }
                 catch
