@@ -22,7 +22,7 @@ using Taltevo.CommonTypes.DataTypes;
 
 namespace QRMobile.Tests;
 
-public class QRModelsRuleTests
+public partial class QRModelsRuleTests
 {
     // The singletons get plugins and session from QR.ServiceProvider; the services call a local server.
     static AppSessionInfoViewModel session;

@@ -1,0 +1,32 @@
+namespace QRMobile.Tests
+{
+    /// <summary>MCQ practice typed into the app's pages against the replacement server.</summary>
+    public class McqJobTests : HostTest
+    {
+        [Fact]
+        public void Chapter_lists_subjects_learn_opens_an_explanation_and_the_quiz_scores_the_answers()
+        {
+            using var app = SignedIn(OpenApp());
+            app.Do("go MCQ");
+            app.WaitFor("Service Matters");
+            app.Do("tap Service Matters");
+            Assert.Contains("FR & SR (2)", app.WaitFor("CCS (Pension) Rules (2)"));
+            Assert.Contains("ALERT Purchase: Please upgrade your plan to use this feature.", app.Do("tap Quiz")); // the random test: not on the trial plan
+            app.Do("answer OK");
+            app.Do("tap Learn");
+            app.WaitFor("retires at the age of");
+            app.Do("tap 60 years");
+            Assert.DoesNotContain("View Explanation", app.Do("show"));
+            app.Do("tap showAnswers");
+            Assert.Contains("sixty years", app.Do("tap View Explanation"));
+            app.Do("back");
+            app.Do("back");
+            app.Do("tap Quiz #2"); // FR & SR, its two questions in random order: one answered right, one wrong
+            var screen = app.WaitFor("carouselView");
+            for (var i = 0; i < 2; i++) screen = app.Do(screen.Contains("retires at the age of") ? "tap 60 years" : "tap 42%");
+            var results = app.Do("tap Submit");
+            Assert.Contains("Score: 1 of 2", results);
+            Assert.Contains("wrong - 50%", results);
+        }
+    }
+}
