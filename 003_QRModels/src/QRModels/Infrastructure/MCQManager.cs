@@ -40,8 +40,7 @@ namespace QRModels.Infrastructure
                         if (counts.TryGetValue(subject.Name, out var info) && info.count > 0)
                             subjects.Add(new MCQSubjectViewModel(Services) { Subject = subject, Count = info.count });
                     }
-                    foreach (var chapter in subjects.Select(s => s.ChapterID).Distinct().ToList())
-                        subjects.Insert(0, new MCQAllSubjectsViewModel(Services, chapter));
+                    subjects.Insert(0, new MCQAllSubjectsViewModel(Services)); // one random test (its ID is 0; the first chapter's, as its constructor defaults): Learn and Test find a subject by ID
                     Subjects = subjects;
                     var stored = QR.Instance.Plugins.Device.Get(FavouritesKey);
                     Favourites = string.IsNullOrEmpty(stored) ? new List<long>() : stored.Split(',').Select(long.Parse).ToList();
