@@ -22,7 +22,7 @@ namespace QRMobile.Tests
             app.Do("back");
             app.Do("back");
             app.Do("tap Quiz #2"); // FR & SR, its two questions in random order: one answered right, one wrong
-            var screen = app.WaitFor("carouselView");
+            var screen = app.WaitFor("CollectionView (4 items)"); // the questions load after the page opens
             for (var i = 0; i < 2; i++) screen = app.Do(screen.Contains("retires at the age of") ? "tap 60 years" : "tap 42%");
             var results = app.Do("tap Submit");
             Assert.Contains("Score: 1 of 2", results);
