@@ -3,7 +3,7 @@ using Xamarin.Forms;
 
 namespace QRMobile.CustomControls
 {
-    /// <summary>The round mark beside an MCQ choice: draws PathData in PathColor; a tap runs Command with CommandParameter.</summary>
+    /// <summary>The round mark beside an MCQ choice: its shape (PathData) and colour (PathColor) for the renderer; a tap runs Command with CommandParameter.</summary>
     public class CirclePath : ContentView
     {
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(CirclePath));
