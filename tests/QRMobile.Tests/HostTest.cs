@@ -90,6 +90,20 @@ namespace QRMobile.Tests
                 return serverOutput.Select(l => Regex.Match(l, Regex.Escape(text) + @" (\d+)")).Last(m => m.Success).Groups[1].Value;
         }
 
+        /// <summary>The test's own purchase of a plan, posted to the server as the store's receipt would be (the app's billing stays unpaid).</summary>
+        protected void BuyOnServer(string productID)
+        {
+            using var http = new System.Net.Http.HttpClient { BaseAddress = new Uri(url) };
+            var login = http.PostAsync("api/enews/account/Validate", Json(new { UserEmail = Email, Password = "secret123" })).Result.Content.ReadAsStringAsync().Result;
+            var token = Regex.Match(login, "\"AuthData\":\"([^\"]+)\"").Groups[1].Value;
+            var buy = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "api/enews/Subscription/InAppPurchase") { Content = Json(new { TransactionID = "test-" + productID, ProductID = productID }) };
+            buy.Headers.Add("X-Auth-Token", token);
+            buy.Headers.Add("X-User-Email", Email);
+            Assert.True(http.SendAsync(buy).Result.IsSuccessStatusCode);
+        }
+
+        static System.Net.Http.StringContent Json(object o) => new System.Net.Http.StringContent(System.Text.Json.JsonSerializer.Serialize(o), Encoding.UTF8, "application/json");
+
         protected int ServerLines(string text) { lock (serverOutput) return serverOutput.Count(l => l.Contains(text)); }
 
         protected const string Email = "ravi@example.com";

@@ -35,5 +35,28 @@ namespace QRMobile.Tests
             using var pdf = PdfDocument.Open(opened);
             Assert.Contains("Leave rules at a glance", string.Concat(pdf.GetPages().Select(p => p.Text)));
         }
+
+        [Fact]
+        public void A_requested_download_is_listed_and_saved_as_a_pdf()
+        {
+            using var app = SignedIn(OpenApp());
+            BuyOnServer("com.example.referencelibrary.premium"); // the premium plan allows downloads
+            app.Do("tap btnAccount");
+            app.Do("tap Sign Out");
+            app.Do("tap btnAccount");
+            LogIn(app, "secret123");
+            app.Do("tap btnCancel");
+            app.Do("answer No");
+            app.Do("go OM");
+            app.Do("tap Revision of rates of Dearness Allowance to Central Government employees");
+            app.Do("tap Actions");
+            Assert.Contains("Your download request has been registered", app.Do("answer Request Download"));
+            app.Do("answer OK");
+            app.Do("go Downloads");
+            app.WaitFor("(1 items)"); // the page asks the server as it appears
+            var opened = Regex.Match(app.Do("tap \uf381"), @"OPEN FILE (\S+\.PDF)").Groups[1].Value; // the row's download icon
+            using var pdf = PdfDocument.Open(opened);
+            Assert.Contains("Dearness Allowance", string.Concat(pdf.GetPages().Select(p => p.Text)));
+        }
     }
 }
