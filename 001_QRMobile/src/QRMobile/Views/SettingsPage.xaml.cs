@@ -140,6 +140,7 @@ namespace QRMobile.Views
                 if (theme != ThemeManager.CurrentTheme())
                 {
                     ThemeManager.ChangeTheme(theme, false, false);
+                    VM.Theme = theme;
                     VM.RefreshProperties();
                 }
             }
