@@ -685,6 +685,7 @@ namespace Xamarin.Forms
         public event EventHandler<WebNavigatingEventArgs> Navigating;
         public event EventHandler<WebNavigatedEventArgs> Navigated;
         readonly Stack<WebViewSource> history = new Stack<WebViewSource>();
+        internal override IEnumerable<BindableObject> ExtraInheritors() => Source == null ? base.ExtraInheritors() : base.ExtraInheritors().Append(Source);
 
         void Load(WebViewSource source)
         {
