@@ -1,4 +1,4 @@
-// Stand-in for Plugin.FirebasePushNotification (no push service here): it delivers nothing unless a test or the host raises a notification.
+// Stand-in for Plugin.FirebasePushNotification (no push service here): it delivers nothing unless a test or the host's `push` command raises a notification.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,6 +57,9 @@ namespace Plugin.FirebasePushNotification
     public static class CrossFirebasePushNotification
     {
         static readonly Client client = new Client();
+        // the console host's `push title=...; body=...; link=...` delivers a message as the push service would
+        static CrossFirebasePushNotification() => Xamarin.Forms.ConsoleHost.Pushed += text =>
+            client.Received(text.Split(';').Select(p => p.Split(new[] { '=' }, 2)).Where(kv => kv.Length == 2).ToDictionary(kv => kv[0].Trim(), kv => (object)kv[1].Trim()));
         public static IFirebasePushNotification Current => client;
 
         public static void RaiseTokenRefresh(string token) { client.Token = token; client.TokenRefresh(token); }

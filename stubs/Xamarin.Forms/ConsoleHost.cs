@@ -25,6 +25,8 @@ namespace Xamarin.Forms
         public static TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(double.TryParse(Environment.GetEnvironmentVariable("QR_HOST_TIMEOUT"), NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? s : 30);
         /// <summary>Raised by the scan command: a code read by the camera (the scanner view stand-in listens).</summary>
         public static event Action<string> Scanned;
+        /// <summary>Raised by the push command: a push message's text (the push notification stand-in listens).</summary>
+        public static event Action<string> Pushed;
         /// <summary>Pages shown above everything (popups); the popup stand-in adds and removes them.</summary>
         public static IList<Page> Overlays { get; } = new List<Page>();
         /// <summary>What back does to the top overlay (default: removes it).</summary>
@@ -437,10 +439,11 @@ namespace Xamarin.Forms
                     else if (!alert.Answer(arg)) output.WriteLine($"(no button {arg})");
                     return;
                 case "scan": Scanned?.Invoke(arg); return;
+                case "push": Pushed?.Invoke(arg); return;
                 case "sleep": app.SendSleep(); return;
                 case "resume": app.SendResume(); return;
                 default:
-                    output.WriteLine("commands: tap <name|text>, type <name|placeholder> <text>, pick <list> <n>, more <list>, go <route>, back, answer <button>, scan <text>, show [flyout], quit");
+                    output.WriteLine("commands: tap <name|text>, type <name|placeholder> <text>, pick <list> <n>, more <list>, go <route>, back, answer <button>, scan <text>, push <key=value; ...>, show [flyout], quit");
                     return;
             }
         }

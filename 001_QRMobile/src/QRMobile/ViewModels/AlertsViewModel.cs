@@ -13,6 +13,7 @@ namespace QRMobile.ViewModels
         {
             Title = "Alerts";
             SelectedCommand = new QRDelegateCommand(o => Open(o as NotificationItem));
+            Items.CollectionChanged += (s, e) => OnPropertyChanged(nameof(HasItems));
             if (selectedNotificationID >= 0)
                 Open(Items.FirstOrDefault(i => i.ID == selectedNotificationID));
         }
