@@ -66,7 +66,7 @@ namespace QRMobile.Tests
             return Process.Start(psi);
         }
 
-        Process StartApp() => Start("002_QRMobileAndroid/bin/" + Config + "/net10.0/QRMobile.Android.dll", "");
+        Process StartApp(string args = "") => Start("002_QRMobileAndroid/bin/" + Config + "/net10.0/QRMobile.Android.dll", args);
 
         /// <summary>Runs the app once with these typed commands and returns its screen output.</summary>
         protected string RunApp(params string[] commands)
@@ -81,7 +81,7 @@ namespace QRMobile.Tests
         }
 
         /// <summary>Starts the app for commands typed one at a time, each answered before the next.</summary>
-        protected AppRun OpenApp() => new AppRun(StartApp());
+        protected AppRun OpenApp(string args = "") => new AppRun(StartApp(args));
 
         /// <summary>The last code the server printed on its console after this text (a reset code, an OTP).</summary>
         protected string ServerCode(string text)
