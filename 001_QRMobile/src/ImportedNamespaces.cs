@@ -39,6 +39,7 @@ namespace QRMobile.Models.Custom { }
 namespace QRMobile.Models.Execution { }
 namespace QRMobile.Popups { }
 namespace QRMobile.Properties { }
+namespace QRMobile.Resources.Strings { }
 namespace QRMobile.Sqlite { }
 namespace QRMobile.Utils { }
 namespace QRMobile.Views.SubPages { }

@@ -9,7 +9,6 @@ namespace QRMobile
 {
     public partial class UWPAppShell : Xamarin.Forms.Shell
     {
-        ShellContent homePage;
         public UWPAppShell()
         {
             InitializeComponent();

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace QRMobile
 {
-[XamlFilePath("UWPAppShell.xaml")]
 public partial class UWPAppShell : Shell
 { 
     [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
