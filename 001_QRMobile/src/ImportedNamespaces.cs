@@ -43,6 +43,10 @@ namespace QRMobile.Sqlite { }
 namespace QRMobile.Utils { }
 namespace QRMobile.Views.SubPages { }
 namespace QRModels.Entities { }
+namespace QRModels.Md.Settings { }
+namespace QRModels.Util { }
+namespace QRMobile.Utilities { }
+namespace QRMobile.Utilities.Extensions { }
 namespace QRModels.Models { }
 namespace QRModels.Models.Item { }
 namespace QRModels.ViewModels.Infrastructure { }

@@ -158,7 +158,15 @@ namespace Xamarin.Forms
         public Color Color { get; set; }
     }
 
+    [System.ComponentModel.TypeConverter(typeof(VisualTypeConverter))]
     public interface IVisual { }
+    /// <summary>Reads Visual="Material" and the like: the marker of that name.</summary>
+    public class VisualTypeConverter : System.ComponentModel.TypeConverter
+    {
+        public override bool CanConvertFrom(System.ComponentModel.ITypeDescriptorContext context, Type sourceType) => sourceType == typeof(string);
+        public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context, CultureInfo culture, object value)
+            => typeof(VisualMarker).GetProperty((string)value)?.GetValue(null) ?? throw new FormatException($"No visual {value}");
+    }
     public static class VisualMarker
     {
         sealed class V : IVisual { }

@@ -41,8 +41,11 @@ namespace QRMobile.Views
                 badge.Content = count == 0 ? null : new Label { Text = count.ToString() };
         }
 
+        /// <summary>Opens the summary of the page's cart (a tap on the cart icon).</summary>
+        protected async void cartIcon_Tapped(object sender, System.EventArgs e) => await CartSummaryPage.ShowSummaryPage(Plugins.ShoppingCart.GetCart(CurrentAT));
+
         /// <summary>Writes to the sales team about an item (for items that cannot be bought online).</summary>
-        public async Task ContactSales(ItemInfoViewModel item)
+        public static async Task ContactSales(ItemInfoViewModel item)
         {
             var to = SessionManager.Instance.AccountInfo?.Configuration?.SupportEmail ?? "support@swamypublishers.example";
             await Email.ComposeAsync(new EmailMessage

@@ -19,6 +19,7 @@ namespace QRMobile.Views
             IsBusy = true;
 
             BindingContext = SearchVM;
+            SearchVM.OnItemsChanged += () => IsBusy = false;
             SearchVM.SearchCommand.Execute(null);
         }
 

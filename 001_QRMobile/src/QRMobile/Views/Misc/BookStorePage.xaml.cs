@@ -12,5 +12,7 @@ namespace QRMobile.Views
         public BookStorePage() : base()
         {
         }
+
+        protected override ObvoRio.ViewModels.IContentSearchVM GetVM() => new QRModels.ViewModels.BookSearchVM();
     }
 }

@@ -13,5 +13,7 @@ namespace QRMobile.Views
         {
             CurrentAT = ArticleType.Forms;
         }
+
+        protected override ObvoRio.ViewModels.IContentSearchVM GetVM() => new QRModels.ViewModels.BookSearchVM(new[] { ArticleType.Forms });
     }
 }
