@@ -672,7 +672,7 @@ List<AddressInfo> AddressesOf(User u) => store.Addresses.Where(a => a.CustomerCo
 
 AddressInfo AddAddress(User u, AddressInfo a)
 {
-    if (string.IsNullOrWhiteSpace(a.Name)) throw Fail(400, "Please enter the name");
+    if (string.IsNullOrWhiteSpace(a.Name)) a.Name = u.Name; // the app's address form asks no name: the account's
     if (string.IsNullOrWhiteSpace(a.Address1)) throw Fail(400, "Please enter the address");
     if (string.IsNullOrWhiteSpace(a.City)) throw Fail(400, "Please enter the city");
     if (!Regex.IsMatch(a.Pincode ?? "", @"^\d{6}$")) throw Fail(400, "Please enter a 6 digit PIN code");
@@ -856,7 +856,8 @@ Get(Cart + "UpdateAddress", c =>
     return o;
 });
 
-// The payment gateway the order's GatewayInfo points to: posting the order's fields pays it.
+// The payment gateway the order's GatewayInfo points to, a billing service: its stand-in takes no payment. It answers
+// as a gateway does when the payment is not made (back to its failure page), and the order stays unpaid.
 app.MapMethods("/gateway/pay", new[] { "GET", "POST" }, async (HttpContext c) =>
 {
     var form = c.Request.HasFormContentType ? await c.Request.ReadFormAsync() : null;
@@ -865,16 +866,11 @@ app.MapMethods("/gateway/pay", new[] { "GET", "POST" }, async (HttpContext c) =>
     {
         var o = store.Orders.FirstOrDefault(x => x.Code == F("orderCode") && x.Receipt?.ReceiptID.ToString() == F("paymentID"));
         if (o == null) return Results.Content(Documents.Html("Payment failed", "<p>Unknown order or payment.</p>"), "text/html", null, 404);
-        if (o.NewOrderStatus == OrderStatus2.Cancelled) return Results.Content(Documents.Html("Payment failed", "<p>The order was cancelled.</p>"), "text/html", null, 400);
-        if (o.Receipt.Status != PaymentStatus.Success)
-            o.Receipt.Payments.Add(new PaymentTransaction { PaymentID = o.Receipt.ReceiptID, Mode = o.ModeOfPayment ?? PaymentMode.Online, Amount = o.TotalAmount, Status = PaymentStatus.Success, CreatedUTC = DateTime.UtcNow });
-        o.Receipt.Status = PaymentStatus.Success;
-        o.Receipt.StatusUpdate = DateTime.UtcNow;
-        if (o.NewOrderStatus == OrderStatus2.OrderReceived) o.NewOrderStatus = OrderStatus2.PendingDispatch;
-        Console.WriteLine($"[gateway] payment {o.Receipt.ReceiptID} of Rs {o.TotalAmount:0.##} received for {o.Code}");
-        return Results.Content(Documents.Html("Payment successful", $"<p>Rs {o.TotalAmount:0.00} received for order {o.Code}.</p>"), "text/html");
+        Console.WriteLine($"[gateway] payment {o.Receipt.ReceiptID} of Rs {o.TotalAmount:0.##} for {o.Code} not made; the order stays unpaid");
+        return Results.Redirect($"/gateway/failure?orderCode={o.Code}");
     }
 });
+app.MapGet("/gateway/failure", (HttpContext c) => Results.Content(Documents.Html("Payment failed", $"<p>No payment was received for order {c.Request.Query["orderCode"]}.</p>"), "text/html"));
 
 // ---------------------------------------------------------------- Ask Taltevo: /api/enews/AskTaltevo/
 

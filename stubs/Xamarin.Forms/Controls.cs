@@ -692,6 +692,16 @@ namespace Xamarin.Forms
             var url = (source as UrlWebViewSource)?.Url ?? (source as HtmlWebViewSource)?.BaseUrl ?? "about:blank";
             // the page loads after the element is shown, as on the phone
             Device.BeginInvokeOnMainThread(() => Navigated?.Invoke(this, new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success)));
+            // a page that posts its form when loaded (<body onload='document.forms[0].submit()'>) goes on to the form's action, as a browser does
+            var m = System.Text.RegularExpressions.Regex.Match((source as HtmlWebViewSource)?.Html ?? "", @"onload=.document\.forms\[0\]\.submit\(\).*?<form[^>]*action=['""]([^'""]+)['""][^>]*>(.*?)</form>", System.Text.RegularExpressions.RegexOptions.Singleline);
+            if (m.Success) Device.BeginInvokeOnMainThread(async () =>
+            {
+                var fields = System.Text.RegularExpressions.Regex.Matches(m.Groups[2].Value, @"name=['""]([^'""]*)['""] value=['""]([^'""]*)['""]")
+                    .Cast<System.Text.RegularExpressions.Match>().Select(f => new KeyValuePair<string, string>(f.Groups[1].Value, f.Groups[2].Value));
+                using (var http = new System.Net.Http.HttpClient())
+                using (var response = await http.PostAsync(m.Groups[1].Value, new System.Net.Http.FormUrlEncodedContent(fields)))
+                    Source = new HtmlWebViewSource { Html = await response.Content.ReadAsStringAsync(), BaseUrl = response.RequestMessage.RequestUri.ToString() };
+            });
         }
 
         /// <summary>A link followed inside the page (the console host's tap on a link); returns false when the app cancelled it.</summary>

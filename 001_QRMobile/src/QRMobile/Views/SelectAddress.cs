@@ -29,7 +29,7 @@ namespace QRMobile.Views
             var add = new Button { Text = "Add a new address" };
             add.Clicked += async (s, e) => await Navigation.PushModalAsync(new NewAddressPage
             {
-                OnAddressAdded = address => OnSelectAddress?.Invoke(address, true)
+                OnAddressAdded = async address => { await Navigation.PopModalAsync(); OnSelectAddress?.Invoke(address, true); }
             });
             Content = new StackLayout { Children = { list, add } };
         }
