@@ -24,7 +24,7 @@ namespace QRMobile.Views
 
         public SubscriptionTermsPage()
         {
-            this.Url = string.Format("https://content.publisher.example/Content/web2/app/SubscriptionTerms.html?ts={0}", System.Environment.TickCount);               
+            this.Url = QRModels.ViewModels.QREnvironment.Rebase(string.Format("https://content.publisher.example/Content/web2/app/SubscriptionTerms.html?ts={0}", System.Environment.TickCount));               
 
             InitializeComponent();
 
@@ -37,7 +37,7 @@ namespace QRMobile.Views
 
         private async void btnOk_Clicked(object sender, EventArgs e)
         {
-            await Shell.Current.Navigation.PopAsync();
+            await Shell.Current.Navigation.PopModalAsync();
         }
 
         private void WebView_Navigated(object sender, WebNavigatedEventArgs e)
