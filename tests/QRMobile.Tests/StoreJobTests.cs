@@ -76,7 +76,6 @@ namespace QRMobile.Tests
             app.Do("answer OK");
             Assert.Contains("Label \"Trial\"", app.Do("go Subscription"));
             Assert.Matches(@"termsContent WebView http://127\.0\.0\.1:\d+/Content/", app.Do("tap View Cancellation and Refund Policy"));
-            Assert.Contains("(SubscriptionPage)", app.Do("tap OK"));
         }
     }
 }

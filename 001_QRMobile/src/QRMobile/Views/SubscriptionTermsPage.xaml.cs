@@ -37,7 +37,7 @@ namespace QRMobile.Views
 
         private async void btnOk_Clicked(object sender, EventArgs e)
         {
-            await Shell.Current.Navigation.PopModalAsync();
+            await Shell.Current.Navigation.PopAsync();
         }
 
         private void WebView_Navigated(object sender, WebNavigatedEventArgs e)
