@@ -75,6 +75,7 @@ namespace QRMobile.Tests
             Assert.Contains("The purchase was not completed.", app.Do("tap ₹ 499.00"));
             app.Do("answer OK");
             Assert.Contains("Label \"Trial\"", app.Do("go Subscription"));
+            Assert.Equal(0, ServerLines("[purchase]"));
             Assert.Matches(@"termsContent WebView http://127\.0\.0\.1:\d+/Content/", app.Do("tap View Cancellation and Refund Policy"));
         }
     }
