@@ -24,7 +24,7 @@ namespace QRMobile.Views
 
         public SubscriptionTermsPage()
         {
-            this.Url = string.Format("https://content.publisher.example/Content/web2/app/SubscriptionTerms.html?ts={0}", System.Environment.TickCount);               
+            this.Url = QRModels.ViewModels.QREnvironment.Rebase(string.Format("https://content.publisher.example/Content/web2/app/SubscriptionTerms.html?ts={0}", System.Environment.TickCount));               
 
             InitializeComponent();
 
