@@ -18,7 +18,7 @@ namespace QRMobile.Views
 
         public AskTaltevoTermsPage()
         {
-            Url = $"https://content.publisher.example/Content/web2/app/AskTaltevoTerms.html?ts={Environment.TickCount}";
+            Url = QRModels.ViewModels.QREnvironment.Rebase($"https://content.publisher.example/Content/web2/app/AskTaltevoTerms.html?ts={Environment.TickCount}");
             InitializeComponent();
 
             termsContent.Source = new UrlWebViewSource { Url = Url };

@@ -26,7 +26,7 @@ namespace QRMobile.Views
         public ValidateHB()
         {
             InitializeComponent();
-            IsBusy = true;
+            IsBusy = !QR.Instance.IsInitialized; // init may have completed before the page opened
             GlobalEventManager.Instance.OnInitCompleted += (s) =>
             {
                 IsBusy = false;
