@@ -536,10 +536,10 @@ Get(Util + "GetRandomMCQs2", c =>
     return Pack(pool, "Random test", (int)QL(c, "num"));
 });
 
-Get(Util + "GetCGHSLocations", c => seed.CGHSLocations);
+Get(Util + "GetCGHSLocations", c => seed.CGHSLocations.Select(l => { l.TotalHospitals = seed.Hospitals.Count(h => h.CGHSLocationID == l.CGHSLocationID); return l; }).ToList());
 Post<CGHSSearchCriteria>(Util + "GetCGHS", (c, b) => Paging.Page(seed.Hospitals
     .Where(h => b.CGHSLocationID == null || h.CGHSLocationID == b.CGHSLocationID)
-    .Where(h => Paging.Matches(b.Keyword, h.Name, h.Specialities, h.Address)).OrderBy(h => h.Name), b.PagingData));
+    .Where(h => Paging.Matches(b.Keyword, h.Hospital, h.Specialities, h.Address)).OrderBy(h => h.Hospital), b.PagingData));
 Get(Util + "GetConfiguration", c => seed.Config);
 Get(Util + "IsDemoBuild", c => false);
 Post<AppFeatrureAccessRequest>(Util + "LogFeatureAccess", (c, b) => { store.FeatureLog.Add(b); return true; });

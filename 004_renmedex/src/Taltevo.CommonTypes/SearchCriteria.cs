@@ -98,6 +98,9 @@ namespace Taltevo.CommonTypes
 
         [DataMember]
         public string LocationName { get; set; }
+
+        [DataMember]
+        public int TotalHospitals { get; set; }
     }
 
     [DataContract]
@@ -111,7 +114,7 @@ namespace Taltevo.CommonTypes
         public long CGHSLocationID { get; set; }
 
         [DataMember]
-        public string Name { get; set; }
+        public string Hospital { get; set; }
 
         [DataMember]
         public string Address { get; set; }
