@@ -631,7 +631,8 @@ Get(Ebk + "GetPassPhrase", c =>
     var u = Auth(c);
     var (book, build) = FindBuild(Q(c, "uid"));
     if (!CanRead(u, book)) throw Fail(403, "Please buy this e-book, or upgrade your plan, to read it");
-    return build.PassPhrase;
+    // sent encrypted for this device and user, as the app's EBookViewModel.GetPassPhrase decrypts it
+    return Documents.Encrypt(build.PassPhrase, Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(c.Request.Headers["X-Device-ID"] + u.Email.ToLowerInvariant())));
 });
 
 Get(Ebk + "GetAppInfo", c =>
@@ -1047,8 +1048,11 @@ app.MapGet("/files/ebook/{uid}.pdf", (HttpContext c, string uid) => Reply(() =>
     var u = store.FileTokenUser(c.Request.Query["t"]) ?? throw Fail(403, "This link has expired. Please open the e-book again");
     var (book, build) = FindBuild(uid);
     if (!CanRead(u, book)) throw Fail(403, "Please buy this e-book, or upgrade your plan, to read it");
-    var pages = Enumerable.Range(1, (int)Math.Max(1, build.NoOfPages)).Select(p => $"Page {p} of {book.Detail.ItemClassSlim.Name}, edition {book.Detail.FGEdition}");
-    return Pdf($"{uid}.pdf", Documents.Pdf(book.Detail.ItemClassSlim.Name, pages.Append($"Licensed to {u.Name} ({u.Email})")));
+    var parts = Enumerable.Range(1, (int)Math.Max(1, build.NoOfPages)).Select(p => $"Part {p} of {book.Detail.ItemClassSlim.Name}, edition {book.Detail.FGEdition}").ToList();
+    var pdf = Documents.Book(book.Detail.ItemClassSlim.Name, parts, $"Licensed to {u.Name} ({u.Email})");
+    // a secure e-book container, as the app's Hydra reads it: the header as a JSON line, then the PDF encrypted with the build's passphrase
+    var header = JsonConvert.SerializeObject(new SEBHeader { Format = "pdf", Title = book.Detail.ItemClassSlim.Name, BuildNumber = build.BuildNumber.ToString(), EBookID = book.Detail.ID ?? 0, Version = build.SEBVersion });
+    return Pdf($"{uid}.pdf", System.Text.Encoding.UTF8.GetBytes(header + "\n").Concat(Documents.Encrypt(pdf, build.PassPhrase)).ToArray());
 }));
 
 Console.WriteLine($"QRServer: {seed.Subjects.Count} subjects, {seed.OMs.Count} OMs, {seed.CaseLaws.Count} case laws, {seed.Forums.Count} queries, {seed.Rules.Count} rules, {seed.MCQs.Count} MCQs, {seed.Books.Count} books, {seed.EBooks.Count} e-books, {seed.Plans.Count} plans; listening on {urls}");

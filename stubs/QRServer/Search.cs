@@ -118,7 +118,10 @@ public static class Documents
     /// from the passphrase (OpenSSL EVP_BytesToKey, MD5), base64 of "Salted__" + salt + cipher text.
     /// The client's passphrase for an item is "{PassID * PID}{UserPass decoded from base64}".
     /// </summary>
-    public static string Encrypt(string text, string passphrase)
+    public static string Encrypt(string text, string passphrase) => Convert.ToBase64String(Encrypt(Encoding.UTF8.GetBytes(text), passphrase));
+
+    /// <summary>The same, as bytes ("Salted__" + salt + cipher text): the client's Protection.Decrypt reads them.</summary>
+    public static byte[] Encrypt(byte[] data, string passphrase)
     {
         var salt = System.Security.Cryptography.RandomNumberGenerator.GetBytes(8);
         var pass = Encoding.UTF8.GetBytes(passphrase);
@@ -131,8 +134,8 @@ public static class Documents
         }
         using var aes = System.Security.Cryptography.Aes.Create();
         aes.Key = derived.Take(32).ToArray();
-        var cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(text), derived.Skip(32).Take(16).ToArray());
-        return Convert.ToBase64String(Encoding.ASCII.GetBytes("Salted__").Concat(salt).Concat(cipher).ToArray());
+        var cipher = aes.EncryptCbc(data, derived.Skip(32).Take(16).ToArray());
+        return Encoding.ASCII.GetBytes("Salted__").Concat(salt).Concat(cipher).ToArray();
     }
 
     public static string Html(string title, string body) =>
@@ -167,6 +170,32 @@ public static class Documents
             "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>"
         };
         objects.AddRange(widgets);
+        return Write(objects);
+    }
+
+    /// <summary>An e-book: a page per part, each with a bookmark (the document's outline) that opens it.</summary>
+    public static byte[] Book(string title, IList<string> parts, string footer)
+    {
+        var n = parts.Count;
+        var objects = new List<string>
+        {
+            "<< /Type /Catalog /Pages 2 0 R /Outlines 3 0 R /PageMode /UseOutlines >>",
+            $"<< /Type /Pages /Kids [{string.Join(" ", parts.Select((_, i) => $"{5 + 3 * i} 0 R"))}] /Count {n} >>",
+            $"<< /Type /Outlines /First 7 0 R /Last {4 + 3 * n} 0 R /Count {n} >>",
+            "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>"
+        };
+        for (var i = 0; i < n; i++)
+        {
+            var content = $"BT /F1 16 Tf 50 790 Td ({PdfText(title)}) Tj ET\nBT /F1 11 Tf 50 760 Td ({PdfText(parts[i])}) Tj ET\nBT /F1 9 Tf 50 40 Td ({PdfText(footer)}) Tj ET\n";
+            objects.Add($"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 4 0 R >> >> /Contents {6 + 3 * i} 0 R >>");
+            objects.Add($"<< /Length {Encoding.ASCII.GetByteCount(content)} >>\nstream\n{content}endstream");
+            objects.Add($"<< /Title ({PdfText(parts[i])}) /Parent 3 0 R" + (i > 0 ? $" /Prev {4 + 3 * i} 0 R" : "") + (i < n - 1 ? $" /Next {10 + 3 * i} 0 R" : "") + $" /Dest [{5 + 3 * i} 0 R /Fit] >>");
+        }
+        return Write(objects);
+    }
+
+    static byte[] Write(IList<string> objects)
+    {
         var pdf = new StringBuilder("%PDF-1.4\n");
         var offsets = new List<int>();
         for (var i = 0; i < objects.Count; i++)

@@ -492,6 +492,7 @@ namespace Xamarin.Forms
                 case MenuItem mi: return mi.Text;
                 case SearchHandler sh: return sh.Placeholder;
                 case InputView iv: return iv.Text;
+                case Image im: return im.Source?.ToString(); // as the screen shows it
             }
             return TextOf(e);
         }

@@ -130,6 +130,7 @@ namespace Xamarin.Forms.Xaml
         readonly XamlLoader outer;
         readonly List<object> ancestors;
         readonly List<Type> targetTypes = new List<Type>();
+        readonly List<Action> deferred = new List<Action>();
 
         XamlLoader(object root, NameScope scope, XamlLoader outer, List<object> ancestors)
         { this.root = root; this.scope = scope; this.outer = outer; this.ancestors = ancestors; }
@@ -143,6 +144,7 @@ namespace Xamarin.Forms.Xaml
             if (view is Element e) NameScope.SetNameScope(e, scope);
             var loader = new XamlLoader(view, scope, null, new List<object>());
             loader.Populate(view, doc.Root);
+            foreach (var bind in loader.deferred) bind();
         }
 
         // ---------- types ----------
@@ -571,7 +573,8 @@ namespace Xamarin.Forms.Xaml
         {
             var local = pe.Name.LocalName;
             var dot = local.LastIndexOf('.');
-            var owner = FindType(pe.Name.Namespace, local.Substring(0, dot)) ?? throw Error(pe, $"Type {local.Substring(0, dot)} not found");
+            var owner = FindType(pe.Name.Namespace, local.Substring(0, dot));
+            if (owner == null) { Skip(el, local); return; } // an attached property of a type with no stand-in (AutomationProperties): skipped as its attribute form is
             var propName = local.Substring(dot + 1);
             if (owner.IsInstanceOfType(instance) && FindMember(instance.GetType(), propName) != null) { SetPropertyFromElement(instance, propName, pe, el); return; }
             var bp = FindBindableProperty(owner, propName);
@@ -751,7 +754,10 @@ namespace Xamarin.Forms.Xaml
                             if (S("Converter") != null) b.Converter = As<IValueConverter>("Converter");
                             if (S("ConverterParameter") != null) b.ConverterParameter = V(S("ConverterParameter"));
                             if (S("StringFormat") != null) b.StringFormat = (string)V(S("StringFormat"));
-                            if (S("Source") != null) b.Source = V(S("Source"));
+                            if (S("Source") != null)
+                                try { b.Source = V(S("Source")); }
+                                catch (XamlParseException) when (outer == null && target is BindableObject bo && targetProperty is BindableProperty bp && S("Source").Contains("Reference"))
+                                { deferred.Add(() => { b.Source = V(S("Source")); bo.SetBinding(bp, b); }); } // a forward x:Reference: bound once the page is built, as Xamarin.Forms names all elements first
                             if (S("FallbackValue") != null) b.FallbackValue = V(S("FallbackValue"));
                             if (S("TargetNullValue") != null) b.TargetNullValue = V(S("TargetNullValue"));
                             if (S("UpdateSourceEventName") != null) b.UpdateSourceEventName = S("UpdateSourceEventName");
