@@ -90,6 +90,9 @@ namespace QRMobile.Tests
                 return serverOutput.Select(l => Regex.Match(l, Regex.Escape(text) + @" (\d+)")).Last(m => m.Success).Groups[1].Value;
         }
 
+        /// <summary>The replacement server's address, for what its other clients do (answering a query).</summary>
+        protected string ServerUrl => url;
+
         protected int ServerLines(string text) { lock (serverOutput) return serverOutput.Count(l => l.Contains(text)); }
 
         protected const string Email = "ravi@example.com";
