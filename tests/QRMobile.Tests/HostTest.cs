@@ -104,6 +104,9 @@ namespace QRMobile.Tests
 
         static System.Net.Http.StringContent Json(object o) => new System.Net.Http.StringContent(System.Text.Json.JsonSerializer.Serialize(o), Encoding.UTF8, "application/json");
 
+        /// <summary>The replacement server's address, for what its other clients do (answering a query).</summary>
+        protected string ServerUrl => url;
+
         protected int ServerLines(string text) { lock (serverOutput) return serverOutput.Count(l => l.Contains(text)); }
 
         protected const string Email = "ravi@example.com";
