@@ -90,22 +90,31 @@ namespace QRMobile.Tests
                 return serverOutput.Select(l => Regex.Match(l, Regex.Escape(text) + @" (\d+)")).Last(m => m.Success).Groups[1].Value;
         }
 
-        /// <summary>The test's own purchase of a plan, posted to the server as the store's receipt would be (the app's billing stays unpaid).</summary>
-        protected void BuyOnServer(string productID)
+        /// <summary>A client of the server signed in as the test's user, doing what the server's other clients do (a store's receipt, the publisher's answer).</summary>
+        protected System.Net.Http.HttpClient ServerClient()
         {
-            using var http = new System.Net.Http.HttpClient { BaseAddress = new Uri(url) };
+            var http = new System.Net.Http.HttpClient { BaseAddress = new Uri(url) };
             var login = http.PostAsync("api/enews/account/Validate", Json(new { UserEmail = Email, Password = "secret123" })).Result.Content.ReadAsStringAsync().Result;
-            var token = Regex.Match(login, "\"AuthData\":\"([^\"]+)\"").Groups[1].Value;
-            var buy = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "api/enews/Subscription/InAppPurchase") { Content = Json(new { TransactionID = "test-" + productID, ProductID = productID }) };
-            buy.Headers.Add("X-Auth-Token", token);
-            buy.Headers.Add("X-User-Email", Email);
-            Assert.True(http.SendAsync(buy).Result.IsSuccessStatusCode);
+            http.DefaultRequestHeaders.Add("X-Auth-Token", Regex.Match(login, "\"AuthData\":\"([^\"]+)\"").Groups[1].Value);
+            http.DefaultRequestHeaders.Add("X-User-Email", Email);
+            return http;
         }
 
-        static System.Net.Http.StringContent Json(object o) => new System.Net.Http.StringContent(System.Text.Json.JsonSerializer.Serialize(o), Encoding.UTF8, "application/json");
+        protected static System.Net.Http.StringContent Json(object o) => new System.Net.Http.StringContent(System.Text.Json.JsonSerializer.Serialize(o), Encoding.UTF8, "application/json");
 
-        /// <summary>The replacement server's address, for what its other clients do (answering a query).</summary>
-        protected string ServerUrl => url;
+        /// <summary>The test's own purchase of a plan, posted to the server as the store's receipt would be (the app's billing stays unpaid);
+        /// the app reads it as it signs in again.</summary>
+        protected void BuyOnServer(AppRun app, string productID)
+        {
+            using (var http = ServerClient())
+                Assert.True(http.PostAsync("api/enews/Subscription/InAppPurchase", Json(new { TransactionID = "test-" + productID, ProductID = productID })).Result.IsSuccessStatusCode);
+            app.Do("tap btnAccount");
+            app.Do("tap Sign Out");
+            app.Do("tap btnAccount");
+            LogIn(app, "secret123");
+            app.Do("tap btnCancel");
+            app.Do("answer No");
+        }
 
         protected int ServerLines(string text) { lock (serverOutput) return serverOutput.Count(l => l.Contains(text)); }
 

@@ -1,7 +1,4 @@
-using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
-using Newtonsoft.Json.Linq;
 
 namespace QRMobile.Tests
 {
@@ -28,13 +25,7 @@ namespace QRMobile.Tests
             app.Do("go Queries");
             Assert.Contains("Upgrade Required", app.Do("tap Ask a Question")); // the trial plan has no Ask Taltevo
             app.Do("answer No, Later");
-            BuyOnServer("com.example.referencelibrary.basic"); // the test's own purchase (the app's billing answers unpaid); read at the next sign-in
-            app.Do("tap btnAccount");
-            app.Do("tap Sign Out");
-            app.Do("tap btnAccount");
-            LogIn(app, "secret123");
-            app.Do("tap btnCancel");
-            app.Do("answer No");
+            BuyOnServer(app, "com.example.referencelibrary.basic");
             app.Do("go Queries");
             app.Do("tap Ask a Question");
             app.Do("type Your Designation Section Officer");
@@ -47,16 +38,12 @@ namespace QRMobile.Tests
             var ticket = Regex.Match(app.Do("tap refreshView"), @"(AT\d+) \| .* \| Pending Approval").Groups[1].Value;
             Assert.NotEmpty(ticket);
 
-            using var http = new HttpClient { BaseAddress = new System.Uri(ServerUrl) };
-            var login = await http.PostAsync("api/enews/account/Validate", Json(new { UserEmail = Email, Password = "secret123" }));
-            http.DefaultRequestHeaders.Add("X-Auth-Token", (string)JObject.Parse(await login.Content.ReadAsStringAsync())["Session"]["AuthData"]);
+            using var http = ServerClient(); // the publisher answers it
             (await http.PostAsync("api/enews/AskTaltevo/SubmitReply", Json(new { TicketNo = ticket, Reply = "Yes.", FormattedReplyHTML = "<p>Yes.</p>" }))).EnsureSuccessStatusCode();
 
             Assert.Matches(ticket + @" \| .* \| Answered", app.Do("tap refreshView"));
             Assert.Contains("(AskTaltevoContentPage)", app.Do("tap " + ticket));
         }
-
-        static StringContent Json(object o) => new StringContent(JObject.FromObject(o).ToString(), Encoding.UTF8, "application/json");
 
         [Fact]
         public void Choosing_a_city_lists_its_hospitals_from_the_server()

@@ -40,13 +40,7 @@ namespace QRMobile.Tests
         public void A_requested_download_is_listed_and_saved_as_a_pdf()
         {
             using var app = SignedIn(OpenApp());
-            BuyOnServer("com.example.referencelibrary.premium"); // the premium plan allows downloads
-            app.Do("tap btnAccount");
-            app.Do("tap Sign Out");
-            app.Do("tap btnAccount");
-            LogIn(app, "secret123");
-            app.Do("tap btnCancel");
-            app.Do("answer No");
+            BuyOnServer(app, "com.example.referencelibrary.premium"); // the premium plan allows downloads
             app.Do("go OM");
             app.Do("tap Revision of rates of Dearness Allowance to Central Government employees");
             app.Do("tap Actions");
