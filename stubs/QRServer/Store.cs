@@ -161,21 +161,30 @@ public class Store
         Mobile = u.Mobile, MobileVerified = u.MobileVerified, CustomerDetail = u.Detail
     };
 
-    public IList<SubjectwiseCount> SubjectwiseCounts() => Seed.Subjects.Select(s => new SubjectwiseCount
+    public IList<SubjectwiseCount> SubjectwiseCounts()
     {
-        SubjectID = s.ID,
-        TotalLatestOMCount = Seed.OMs.Count(o => o.SubjectID == s.ID && !o.IsDeleted),
-        TotalLatestCLCount = Seed.CaseLaws.Count(c => c.SubjectID == s.ID && !c.IsDeleted),
-        TotalLatestRFCount = Seed.Forums.Count(f => f.SubjectID == s.ID && !f.IsDeleted),
-        TotalValidRuleCount = LatestRules().Count(r => r.SubjectID == s.ID && !IsAct(r)),
-        TotalValidActCount = LatestRules().Count(r => r.SubjectID == s.ID && IsAct(r)),
-        TotalScheduleCount = LatestRules().Count(r => r.SubjectID == s.ID && r.RuleType == RuleType.Schedules),
-        TotalFormsCount = LatestRules().Count(r => r.SubjectID == s.ID && r.RuleType == RuleType.Forms),
-        TotalTablesCount = LatestRules().Count(r => r.SubjectID == s.ID && r.RuleType == RuleType.Table),
-        TotalIllustrationCount = LatestRules().Count(r => r.SubjectID == s.ID && r.RuleType == RuleType.Illustration),
-        TotalAppendixCount = LatestRules().Count(r => r.SubjectID == s.ID && r.RuleType == RuleType.Appendix),
-        TotalAnnexureCount = LatestRules().Count(r => r.SubjectID == s.ID && r.RuleType == RuleType.Annexure),
-    }).ToList();
+        var rules = LatestRules().ToList();
+        return Seed.Subjects.Select(s =>
+        {
+            var mine = rules.Where(r => r.SubjectID == s.ID).ToList();
+            int Of(RuleType t) => mine.Count(r => r.RuleType == t);
+            return new SubjectwiseCount
+            {
+                SubjectID = s.ID,
+                TotalLatestOMCount = Seed.OMs.Count(o => o.SubjectID == s.ID && !o.IsDeleted),
+                TotalLatestCLCount = Seed.CaseLaws.Count(c => c.SubjectID == s.ID && !c.IsDeleted),
+                TotalLatestRFCount = Seed.Forums.Count(f => f.SubjectID == s.ID && !f.IsDeleted),
+                TotalValidRuleCount = mine.Count(r => !IsAct(r)),
+                TotalValidActCount = mine.Count(IsAct),
+                TotalScheduleCount = Of(RuleType.Schedules),
+                TotalFormsCount = Of(RuleType.Forms),
+                TotalTablesCount = Of(RuleType.Table),
+                TotalIllustrationCount = Of(RuleType.Illustration),
+                TotalAppendixCount = Of(RuleType.Appendix),
+                TotalAnnexureCount = Of(RuleType.Annexure),
+            };
+        }).ToList();
+    }
 
     /// <summary>OMs issued in the last 30 days of the newest one: the "new" list of a session.</summary>
     public IList<OMInfo> NewOMs()
