@@ -33,6 +33,8 @@ namespace QRMobile.Tests
             using var app = SignedIn(OpenApp());
             Assert.Contains("[Buy Now]", app.Do("go Rules"));
             Assert.Contains("1. Rule - 56", app.Do("tap FR & SR"));
+            Assert.Contains("1. Notification amending FR 56", app.Do("tap Notifications")); // the subject's G.S.R. notifications
+            app.Do("tap Rules");
             Assert.Contains("Every Government servant shall retire", app.Do("tap Rule - 56"));
             Assert.Contains("Retirement of medical officers", app.Do("tap GOI Decisions"));
             app.Do("back");

@@ -118,6 +118,7 @@ namespace QRMobile.Views
 					case "Bookmarks":
 						SearchVM = new BookmarkSearchVM();
 						break;
+					case nameof(EntityType.GSR):
 					case nameof(EntityType.OM):
 						SearchVM = new OMSearchVM(StaticList?.Select(i => i as OMInfoViewModel), Criteria as OMSearchCriteria);
 						break;
