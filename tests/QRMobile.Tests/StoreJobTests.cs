@@ -54,14 +54,20 @@ namespace QRMobile.Tests
         public void An_order_handed_to_the_gateway_stays_unpaid_and_is_listed_with_its_status()
         {
             using var app = SignedIn(OpenApp());
+            app.Do("go Books");
+            app.Do("tap Compilation of FR SR Part I");
+            app.Do("tap Add to Cart");
             OpenCartWithBook(app);
+            app.Do("type couponCode WELCOME10");
+            Assert.Contains("To pay: ₹ 851.50", app.Do("tap Apply")); // 585 and 300, 55 for post, 88.50 off
             AddAddress(app);
             app.Do("tap Proceed to payment"); // the mobile number is verified first
             app.Do("type mobileNumber 9876543210");
             app.Do("tap Generate OTP");
             Assert.Contains("Order could not be completed", app.Do("type otpEditor " + ServerCode("your verification code is")));
+            Assert.Equal(1, ServerLines(" for Rs 851.5")); // "[order] ... placed SO... for Rs 851.5"
             Assert.Equal(1, ServerLines("not made; the order stays unpaid"));
-            var order = Regex.Match(app.Do("go Orders"), @"(SO\d+) \| .* \| Registered Post / Order Received \| ₹ 340.00").Groups[1].Value;
+            var order = Regex.Match(app.Do("go Orders"), @"(SO\d+) \| .* \| Registered Post / Order Received \| ₹ 851.50").Groups[1].Value;
             Assert.Contains("Status: Order Received", app.Do("tap " + order));
             Assert.Contains("Tracking information not available", app.Do("tap View Dispatch Details"));
         }

@@ -260,6 +260,7 @@ namespace QRModels.ViewModels
             Model.CartItems = model.CartItems;
             Cart.UpdateItems(Items.Select(i => i.Model).ToList());
             CouponResult = model.Coupon;
+            Cart.CouponCode = model.Coupon?.Status == CouponStatus.Accepted ? model.Coupon.CouponCode : null;
             if(!string.IsNullOrEmpty(CouponCode) && model.Coupon.Status != CouponStatus.Accepted)
             {
                 CartError = "Invalid Coupon Code";
