@@ -201,6 +201,13 @@ namespace Xamarin.Forms
 
         public void ApplyBindings() => BindingContextChangedInternal();
 
+        /// <summary>The colours that bindings set here (none and transparent left out), for the console host.</summary>
+        internal IEnumerable<KeyValuePair<string, Color>> BoundColors()
+        {
+            lock (slots) return slots.Where(x => x.Value.Binding != null && x.Value.Value is Color c && !c.IsDefault && c.A > 0)
+                .Select(x => new KeyValuePair<string, Color>(x.Key.PropertyName, (Color)x.Value.Value)).ToList();
+        }
+
         internal void SetDynamicResourceKey(BindableProperty p, string key) => GetSlot(p, true).DynamicKey = key;
         internal IEnumerable<KeyValuePair<BindableProperty, string>> DynamicResourceKeys()
         {

@@ -327,9 +327,18 @@ namespace Xamarin.Forms
             {
                 var t = e is Element el ? TextOf(el) : null;
                 if (!string.IsNullOrWhiteSpace(t)) parts.Add(t.Trim());
+                else parts.AddRange(e.BoundColors().Select(c => c.Key + "=" + ColorName(c.Value))); // a view without text shows the colours its bindings set
                 if (e is ItemsView inner && inner != view) parts.AddRange(inner.GetShownItems().Select(s => s.View != null ? Flatten(s.View) : s.Item?.ToString()));
             }
             return string.Join(" | ", parts.Distinct());
+        }
+
+        static string ColorName(Color c)
+        {
+            var argb = ((System.Drawing.Color)c).ToArgb();
+            var known = Enum.GetValues(typeof(System.Drawing.KnownColor)).Cast<System.Drawing.KnownColor>().Select(System.Drawing.Color.FromKnownColor)
+                .FirstOrDefault(k => !k.IsSystemColor && k.ToArgb() == argb);
+            return known.IsEmpty ? c.ToHex() : known.Name;
         }
 
         static string TextOf(Element e)

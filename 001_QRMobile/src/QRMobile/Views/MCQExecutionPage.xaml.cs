@@ -154,6 +154,7 @@ namespace QRMobile.Views
             }
 
             mcqAnswer.IsSelected = true;
+            MarkChoices(Current.Choices);
 
             VM.Refresh();
 
@@ -165,6 +166,19 @@ namespace QRMobile.Views
         private void showAnswers_Toggled(object sender, ToggledEventArgs e)
         {
           VM.ShowAnswers = e.Value;
+          if (Questions != null) MarkChoices(Questions.SelectMany(q => q.Choices));
+        }
+
+        /// <summary>Marks choices as LoadDataTemplate's triggers meant: with answers shown, the right one;
+        /// in learn mode, a chosen one right (green) or wrong (red); in test mode, the chosen one (orange).</summary>
+        private void MarkChoices(IEnumerable<MCQAnswerInfoVM> choices)
+        {
+            foreach (var choice in choices)
+            {
+                choice.IsCorrect = choice.Model.IsAnswer && (VM.ShowAnswers || VM.IsLearnMode && choice.IsSelected);
+                choice.ChoiceColor = !choice.IsSelected ? System.Drawing.Color.Empty : VM.IsTestMode ? System.Drawing.Color.Orange
+                    : choice.Model.IsAnswer ? System.Drawing.Color.LimeGreen : System.Drawing.Color.IndianRed;
+            }
         }
 
         private void Next()
