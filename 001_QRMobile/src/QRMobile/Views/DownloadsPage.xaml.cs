@@ -115,7 +115,7 @@ namespace QRMobile.Views
             {
                 return new AppDownloadRequestVM(r) { OnDownloadComplete = OnDownloadComplete };
             }).OrderByDescending(d => d.Model.RequestedUTC).ToList();
-            VM.FilteredRequests.ReplaceRange(VM.DownloadRequests);
+            lock (VM.FilteredRequests) VM.FilteredRequests.ReplaceRange(VM.DownloadRequests);
         }
 
         async void OnDownloadComplete(AppDownloadRequestVM vm)
