@@ -63,6 +63,7 @@ namespace QRMobile.Views
                 catch (Exception ex)
                 {
                     Logger.Error(ex, ex.Message);
+                    await MainThread.InvokeOnMainThreadAsync(() => IsBusy = false);
                 }
             }
         }
