@@ -11,6 +11,7 @@ namespace QRMobile.Helpers
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
+            if (value == null) return new List<EnumItem>();
             Type t = value.GetType();
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Nullable<>))
             {
