@@ -55,13 +55,21 @@ namespace QRMobile.Views
 			this.IsBusy = true;
 			Task.Factory.StartNew(async () =>
 			{
-				if (this.VM != null)
+				try
 				{
-					await InitRule(VM);
+					if (this.VM != null)
+					{
+						await InitRule(VM);
+					}
+					else
+					{
+						await InitWithSubjects(subjectVM);
+					}
 				}
-				else
+				catch (Exception ex)
 				{
-					await InitWithSubjects(subjectVM);
+					QR.Instance.Logger.Error(ex, ex.Message);
+					await MainThread.InvokeOnMainThreadAsync(() => this.IsBusy = false);
 				}
 			});
 		}
