@@ -236,7 +236,7 @@ namespace QRMobile.Views
 				else
 				{
 					IsBusy = true;
-					await Task.Factory.StartNew(async () => { await EntityContent.Show(vm); });
+					await EntityContent.Show(vm);
 				}
 			}
 			catch (Exception ex)
