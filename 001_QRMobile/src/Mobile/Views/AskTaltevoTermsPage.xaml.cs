@@ -23,7 +23,7 @@ namespace QRMobile.Views
 
             termsContent.Source = new UrlWebViewSource { Url = Url };
             IsBusy = true;
-            busyTimer = new Timer((s) => IsBusy = false, null, 2000, -1);
+            busyTimer = new Timer((s) => Device.BeginInvokeOnMainThread(() => IsBusy = false), null, 2000, -1);
         }
 
         void btnAgree_Clicked(System.Object sender, System.EventArgs e)
