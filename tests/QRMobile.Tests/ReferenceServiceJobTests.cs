@@ -43,6 +43,8 @@ namespace QRMobile.Tests
 
             Assert.Matches(ticket + @" \| .* \| Answered", app.Do("tap refreshView"));
             Assert.Contains("(AskTaltevoContentPage)", app.Do("tap " + ticket));
+            app.Do("back");
+            Assert.Contains("(AskTaltevoContentPage)", app.Do("pick CollectionView 1")); // choosing the row opens it too
         }
 
         [Fact]

@@ -140,7 +140,7 @@ namespace QRMobile.Views
 
         private void CollectionView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            OnSelected(e.CurrentSelection);
+            OnSelected(e.CurrentSelection.Count > 0 ? e.CurrentSelection[0] : null);
         }
     }
 }
