@@ -229,7 +229,7 @@ namespace QRMobile.Views
                 else
                 {
                     IsBusy = true;
-                    await Task.Factory.StartNew(async () => await EntityContent.Show(vm));
+                    await MainThread.InvokeOnMainThreadAsync(() => EntityContent.Show(vm));
                 }
             }
             catch (Exception ex)
