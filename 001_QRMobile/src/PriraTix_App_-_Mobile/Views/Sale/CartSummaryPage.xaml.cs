@@ -208,6 +208,7 @@ public static async Task ShowSummaryPage(ShoppingCart cart)
                         catch (Exception ex)
                         {
                             QR.Instance.Logger.Error(ex, ex.Message);
+                            QR.Instance.Alert.Error("Error", ex.Message);
                         }
                         finally
                         {
