@@ -46,7 +46,7 @@ namespace QRMobile.Tests
             app.Do("tap Change address");
             app.Do("tap Add a new address");
             Assert.Contains("Pincode must be a number having 6 digits", app.Do("tap Submit"));
-            app.Do("answer OK");
+            Assert.Contains("(no alert)", app.Do("answer OK")); // the empty address is not sent, so the server refuses nothing
             Assert.Contains("12 Anna Salai", AddAddress(app));
         }
 

@@ -63,12 +63,14 @@ namespace QRMobile.Views
 
         [IgnoreAttribute]
         NewAddressInfo address = new NewAddressInfo();
+        bool isValid;
         public NewAddressPage()
         {
             InitializeComponent();
             form.Source = address;
             form.PropertyDataSourceProvider = new QRMobile.Helpers.StatesDataSourceProvider();
             form.RegisterEditor("State", EditorType.AutoCompleteEditor);
+            form.FormValidationCompleted += (s, e) => isValid = e.IsValid;
             form.EditorStyle = new DataFormEditorStyle
             {
                 Background = new Telerik.XamarinForms.Common.Background
@@ -99,6 +101,8 @@ namespace QRMobile.Views
             try
             {
                 form.ValidateAll();
+                if (!isValid)
+                    return;
                 submitBtn.IsEnabled = false;
                 Taltevo.CommonTypes.AddressInfo newAddress = await Services.ShoppingCart.AddCustomerAddress(address.ToInfo());
 
