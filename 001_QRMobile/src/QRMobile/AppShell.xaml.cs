@@ -68,6 +68,7 @@ namespace QRMobile
             }
             else if (IsBusy)
             {
+                args.Cancel();
                 QR.Instance.Alert.ShortToast("title", "Please wait while the app is initializing...");
                 return;
             }
