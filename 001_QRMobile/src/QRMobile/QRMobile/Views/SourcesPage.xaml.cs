@@ -23,7 +23,7 @@ namespace QRMobile.Views
             IsBusy = true;
             busyTimer = new Timer(new TimerCallback(o =>
             {
-                IsBusy = false;
+                Device.BeginInvokeOnMainThread(() => IsBusy = false);
             }), null, 2000, -1);
         }
 
