@@ -58,7 +58,7 @@ namespace QRMobile.Views.Cloudbooks
             await Xamarin.Forms.Shell.Current.Navigation.PushModalAsync(new QRMobile.Views.Cloudbooks.CBLoadingPage(), true);
             try
             {
-                await System.Threading.Tasks.Task.Factory.StartNew(async () =>
+                await System.Threading.Tasks.Task.Run(async () =>
                 {
                     try
                     {
