@@ -114,8 +114,12 @@ namespace QRMobile.Views
             VM.DownloadRequests = response.FirstOrDefault()?.Select(r =>
             {
                 return new AppDownloadRequestVM(r) { OnDownloadComplete = OnDownloadComplete };
-            }).OrderByDescending(d => d.Model.RequestedUTC).ToList();
-            lock (VM.FilteredRequests) VM.FilteredRequests.ReplaceRange(VM.DownloadRequests);
+            }).OrderByDescending(d => d.Model.RequestedUTC).ToList() ?? new List<AppDownloadRequestVM>();
+            var requests = VM.DownloadRequests;
+            await MainThread.InvokeOnMainThreadAsync(() =>
+            {
+                lock (VM.FilteredRequests) VM.FilteredRequests.ReplaceRange(requests);
+            });
         }
 
         async void OnDownloadComplete(AppDownloadRequestVM vm)
