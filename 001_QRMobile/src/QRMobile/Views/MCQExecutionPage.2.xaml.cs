@@ -39,7 +39,7 @@ namespace QRMobile.Views
             public bool IsLearnMode => Mode == Mode.Learn;
             public bool CanValidate => !ShowAnswers;
             public bool CanSubmit => IsTestMode && AllAnswered;
-            public bool AllAnswered => Questions.All(q=> q.IsAnswered);
+            public bool AllAnswered => Questions != null && Questions.All(q=> q.IsAnswered);
             public ICommand ChoiceSelected { get; set; }
             public ICommand BookmarkCommand { get; set; }
 
@@ -70,8 +70,8 @@ namespace QRMobile.Views
                 }
             }
 
-            public bool HasReference => CurrentItem.HasReference;
-            public bool HasExplanation => CurrentItem.HasExplanation;
+            public bool HasReference => CurrentItem != null && CurrentItem.HasReference;
+            public bool HasExplanation => CurrentItem != null && CurrentItem.HasExplanation;
             public bool HasDetails => (HasReference && ShowAnswers) || ( HasExplanation && ShowAnswers);
             public void Refresh()
             {
