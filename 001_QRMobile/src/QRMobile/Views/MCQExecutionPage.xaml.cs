@@ -56,9 +56,18 @@ namespace QRMobile.Views
 
             this.BindingContext = this.VM;
 
-            Task.Factory.StartNew(async () =>
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
             {
-                this.Questions = await GetQuestions((IMCQSubject)model, mcqMode);
+                try
+                {
+                    this.Questions = await GetQuestions((IMCQSubject)model, mcqMode);
+                }
+                catch (Exception ex)
+                {
+                    ObvoRio.ViewModels.QR.Instance.Logger.Error(ex, ex.Message);
+                    ObvoRio.ViewModels.QR.Instance.Alert.Error("Error", ex.Message);
+                    return;
+                }
                 this.VM.Questions = this.Questions;
 
                 var lastMcq = this.Questions.FirstOrDefault();
@@ -69,7 +78,7 @@ namespace QRMobile.Views
 
                     if (val != null)
                     {
-                        lastMcq = this.Questions.FirstOrDefault(q => String.Equals(q.Model.PID?.ToString(), val));
+                        lastMcq = this.Questions.FirstOrDefault(q => String.Equals(q.Model.PID?.ToString(), val)) ?? lastMcq;
                     }
                 }
                 catch
