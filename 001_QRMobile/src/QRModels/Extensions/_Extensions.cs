@@ -73,7 +73,7 @@ namespace ObvoRio.VMImplememtation
             {
                 btnArray = new string[] { "Ok", "Cancel" };
             }
-            Xamarin.Essentials.MainThread.InvokeOnMainThreadAsync(async () => result = await Xamarin.Forms.Shell.Current.DisplayPromptAsync(title, promptText, btnArray[0], btnArray[1]));
+            Task.Run(() => Xamarin.Essentials.MainThread.InvokeOnMainThreadAsync(async () => result = await Xamarin.Forms.Shell.Current.DisplayPromptAsync(title, promptText, btnArray[0], btnArray[1]))).Wait();
             return result;
         }
 
@@ -83,9 +83,10 @@ namespace ObvoRio.VMImplememtation
             result = string.Empty;
             Task.Run(async () =>
             {
-                status = await Xamarin.Forms.Shell.Current.DisplayPromptAsync(title, promptText, "Ok", "Cancel");
+                status = await Xamarin.Essentials.MainThread.InvokeOnMainThreadAsync(() => Xamarin.Forms.Shell.Current.DisplayPromptAsync(title, promptText, "Ok", "Cancel"));
             }).Wait();
-            return true;
+            result = status ?? string.Empty;
+            return status != null;
         }
 
         public void Error(string title, string message)
@@ -96,21 +97,25 @@ namespace ObvoRio.VMImplememtation
         public async Task<object> Choose(string title, IEnumerable<object> models)
         {
             object result = null;
+            var tcs = new TaskCompletionSource<object>();
             await Xamarin.Essentials.MainThread.InvokeOnMainThreadAsync(async () =>
             {
                 Action<object> response = async (choice) =>
                 {
                     result = choice;
                     await Xamarin.Forms.Shell.Current.Navigation.PopModalAsync();
+                    tcs.TrySetResult(choice);
                 };
                 Action cancel = async () =>
                 {
                     result = null;
                     await Xamarin.Forms.Shell.Current.Navigation.PopModalAsync();
+                    tcs.TrySetResult(null);
                 };
                 var vm = new QRMobile.Views.ChoicePickerPage(title, models, response, cancel);
                 await Xamarin.Forms.Shell.Current.Navigation.PushModalAsync(vm);
             });
+            result = await tcs.Task;
             return result;
         }
     }
