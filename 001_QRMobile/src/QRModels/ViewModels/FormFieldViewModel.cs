@@ -138,7 +138,7 @@ namespace QRModels.ViewModels
 			set
 			{
 				SetProperty(ref _date, value);
-				_date = value;
+				Value = value;
 			}
 		}
 	}
