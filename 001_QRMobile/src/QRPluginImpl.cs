@@ -205,7 +205,9 @@ namespace ObvoRio.VMImplememtation
 
         public void OnReceivePushNotification(IDictionary<string, object> data)
         {
-            Alert?.LongToast(data["title"].ToString(), data["body"].ToString());
+            data.TryGetValue("title", out var title);
+            data.TryGetValue("body", out var body);
+            Alert?.LongToast(title?.ToString() ?? string.Empty, body?.ToString() ?? string.Empty);
             PushNotificationHandler?.Invoke(data);
         }
 

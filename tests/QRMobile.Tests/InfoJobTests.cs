@@ -45,6 +45,7 @@ namespace QRMobile.Tests
             var alerts = app.Do("push title=DA revised; body=DA raised to 50%; link=garvivik://view/om/1001");
             Assert.Contains("1. DA revised | DA raised to 50%", alerts);
             Assert.DoesNotContain("No alerts yet", alerts);
+            Assert.Contains("2. ", app.Do("push link=garvivik://view/om/1002")); // a notification with no title or body is listed too
             app.Do("tap DA revised");
             app.WaitFor("Revision of rates of Dearness Allowance to Central Government employees (EntityContent)");
         }
