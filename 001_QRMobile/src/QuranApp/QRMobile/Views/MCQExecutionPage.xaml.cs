@@ -117,6 +117,8 @@ namespace QRMobile.Views
 						HorizontalOptions = LayoutOptions.Center
 					};
 
+					itemAnswersSwitch.SetBinding(Switch.IsToggledProperty, new Binding("IsToggled", BindingMode.TwoWay, source: showAnswers));
+
 					var itemAnswersToggle = new StackLayout
 					{
 						Children = { itemAnswersLabel, itemAnswersSwitch }
@@ -155,7 +157,7 @@ namespace QRMobile.Views
 								new RowDefinition { Height = new GridLength(1, GridUnitType.Star) },
 							},
 							Children = {
-								new StackLayout
+								{ new StackLayout
 								{
 									Padding = (Application.Current.Resources["Nano"] as Thickness?).Value,
 									Children = {
@@ -164,8 +166,8 @@ namespace QRMobile.Views
 											Children = { questionScroll }
 										}
 									}
-								},
-								new ScrollView
+								}, 0, 1 },
+								{ new ScrollView
 								{
 									Padding = (Application.Current.Resources["Nano"] as Thickness?).Value,
 									Content = new StackLayout
@@ -178,7 +180,7 @@ namespace QRMobile.Views
 											}
 										}
 									}
-								}
+								}, 0, 2 }
 							}
 						}
 					};
