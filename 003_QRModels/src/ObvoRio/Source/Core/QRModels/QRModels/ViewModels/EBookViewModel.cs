@@ -277,7 +277,7 @@ namespace QRModels.ViewModels
                     {
                         downloadBuild.PassPhrase = null;
                         DownloadingBuild = null;
-                        await Task.Factory.StartNew(finished);
+                        await finished();
                     }
                 }, cancel.Token);
             }
