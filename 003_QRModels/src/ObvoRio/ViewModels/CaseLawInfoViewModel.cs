@@ -157,7 +157,7 @@ namespace ObvoRio.ViewModels
             if (string.IsNullOrEmpty(url))
             {
                 var detail = await Services.OMS.GetContentUrl(pid, Entity);
-                url = await new HttpClient().GetAsync(detail.Item1).GetAwaiter().GetResult().Content.ReadAsStringAsync();
+                url = await (await new HttpClient().GetAsync(detail.Item1)).Content.ReadAsStringAsync();
                 ignoreCache = true;
             }
             return (url, pid, ignoreCache);
