@@ -197,7 +197,7 @@ namespace ObvoRio.ViewModels
             try
             {
                 var versions = (await Services.OMS.GetRuleInfoVersions(Model.RuleKey))
-                    .OrderByDescending(v => v.Version).Select(v => new RuleInfoViewModel(v));
+                    .OrderByDescending(v => v.Version).Select(v => new RuleInfoViewModel(v)).ToList();
                 foreach (var v in versions)
                     v.Versions = new SynchronizedObservableCollection<RuleInfoViewModel>(versions);
                 Versions = new SynchronizedObservableCollection<RuleInfoViewModel>(versions);
@@ -261,7 +261,7 @@ namespace ObvoRio.ViewModels
                 _queries = contentInfo.Item2.Select(q => new ForumInfoViewModel(q)).ToList();
                 Model.GIDList = contentInfo.Item3.ToList();
                 var versions = contentInfo.Item4
-                .OrderByDescending(v => v.Version).Select(r => new RuleInfoViewModel(r));
+                .OrderByDescending(v => v.Version).Select(r => new RuleInfoViewModel(r)).ToList();
                 foreach (var v in versions)
                     v.Versions = new SynchronizedObservableCollection<RuleInfoViewModel>(versions);
                 Versions = new SynchronizedObservableCollection<RuleInfoViewModel>(versions);
