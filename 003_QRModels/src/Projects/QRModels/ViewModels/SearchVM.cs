@@ -138,6 +138,7 @@ namespace ObvoRio.ViewModels
             }
             catch (Exception ex)
             {
+                if (!IsStatic) PageIndex--; // the failed page is asked for again on the next load
                 Logger?.Error(ex, ex.Message);
                 Plugins?.Alert?.Error("Error", ex.Message);
             }
