@@ -50,7 +50,7 @@ namespace ObvoRio.ViewModels
             var totalConfidence = (obj as string) ?? "0.9";
             try
             {
-                await Services.TeldaLia.ApproveQuery(Model.TicketNo, SubjectVM.Model.ID, Double.Parse(totalConfidence));
+                await Services.TeldaLia.ApproveQuery(Model.TicketNo, SubjectVM.Model.ID, Double.Parse(totalConfidence, System.Globalization.CultureInfo.InvariantCulture));
                 await RefreshModel();
             }
             catch(Exception ex)
