@@ -70,7 +70,7 @@ namespace QRModels.Infrastructure
       try
       {
         PingReply reply = pingSender.Send(hostNameOrAddress, timeout, buffer);
-        return true;
+        return reply.Status == IPStatus.Success;
       }
       catch (PingException)
       {
