@@ -90,7 +90,7 @@ namespace QRModels.Infrastructure
         {
             get
             {
-                return MCQManager.Instance.IsFavourite((int)Model.PID);
+                return Model.PID.HasValue && MCQManager.Instance.IsFavourite((int)Model.PID);
             }
             set
             {
