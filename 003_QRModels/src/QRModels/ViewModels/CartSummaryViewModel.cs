@@ -261,7 +261,7 @@ namespace QRModels.ViewModels
             Cart.UpdateItems(Items.Select(i => i.Model).ToList());
             CouponResult = model.Coupon;
             Cart.CouponCode = model.Coupon?.Status == CouponStatus.Accepted ? model.Coupon.CouponCode : null;
-            if(!string.IsNullOrEmpty(CouponCode) && model.Coupon.Status != CouponStatus.Accepted)
+            if(!string.IsNullOrEmpty(CouponCode) && model.Coupon?.Status != CouponStatus.Accepted)
             {
                 CartError = "Invalid Coupon Code";
             }
@@ -279,15 +279,16 @@ namespace QRModels.ViewModels
             if (e.PropertyName == nameof(CartItemViewModel.Quantity))
             {
                 refreshReq.Enqueue(1);
-                if (refreshReq.Count > 1) return;
-
-                IsBusy = true;
 
                 if(sender is CartItemViewModel vm && vm.Quantity == 0)
                 {
                     Items.Remove(vm);
                     RefreshProperties();
                 }
+
+                if (refreshReq.Count > 1) return;
+
+                IsBusy = true;
 
                 await Task.Delay(1800);
 
