@@ -41,6 +41,7 @@ namespace QRModels.ViewModels
         private void Instance_OnLogout()
         {
             Content = null;
+            _contentStack.Clear();
         }
 
         public bool CanNavigate { get; set; } = true;
@@ -68,7 +69,12 @@ namespace QRModels.ViewModels
         private void GetPreviousContent(object obj)
         {
             _contentStack.TryPop(out var c);
-            if (c != null) Content = c;
+            if (c != null)
+            {
+                var pushed = c != _content;
+                Content = c;
+                if (pushed) _contentStack.TryPop(out _);
+            }
         }
 
         public SubjectInfoViewModel CurrentSubject
