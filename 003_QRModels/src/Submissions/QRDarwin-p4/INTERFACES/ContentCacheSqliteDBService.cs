@@ -303,7 +303,7 @@ namespace QRModels.Interfaces
                     {
                         stream = ReadCloudbook(path, Utilities.Security.ComputeHashString(uid));
                     }
-                    else
+                    else if (build.Content != null)
                     {
                         stream = build.Content.Data;
                         WriteCloudbook(path, stream, Utilities.Security.ComputeHashString(uid));
@@ -380,7 +380,9 @@ namespace QRModels.Interfaces
         {
             using (ObvoRio.BackingStore.ContentCacheDB ctx = new ObvoRio.BackingStore.ContentCacheDB())
             {
-                var dbItem = ctx.Builds.SingleOrDefault(b => b.Meta.PID == vm.Model.Detail.ID);
+                var dbItem = ctx.Builds.Where(b => b.Meta.PID == vm.Model.Detail.ID)
+                                       .OrderByDescending(b => b.BuildNumber)
+                                       .FirstOrDefault();
                 return dbItem?.UID;
             }
         }
