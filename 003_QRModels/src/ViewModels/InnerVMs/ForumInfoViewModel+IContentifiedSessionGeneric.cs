@@ -54,7 +54,7 @@ namespace ObvoRio.ViewModels
             {
                 var (contentUrl, _, _, _) = await Services.OMS.GetContentUrl(pid, Entity);
 
-                content = await new System.Net.Http.HttpClient().GetAsync(contentUrl).GetAwaiter().GetResult().Content
+                content = await (await new System.Net.Http.HttpClient().GetAsync(contentUrl)).Content
                                 .ReadAsStringAsync();
                 pushMemory = true;
             }
