@@ -334,7 +334,9 @@ namespace ObvoRio.Infrastructure
             }
             if(highlightWords != null)
             {
-                var rawHtml = doc.DocumentNode.InnerHtml;
+                foreach (var textNode in doc.DocumentNode.Descendants().OfType<HtmlTextNode>().Where(t => t.ParentNode.Name != "script" && t.ParentNode.Name != "style").ToList())
+                {
+                var rawHtml = textNode.Text;
                 foreach(var word in highlightWords)
                 {
                     int index = rawHtml.ToLower().IndexOf(word.ToLower(), 0);
@@ -345,7 +347,8 @@ namespace ObvoRio.Infrastructure
                     }
                     
                 }
-                doc.DocumentNode.InnerHtml = rawHtml;
+                textNode.Text = rawHtml;
+                }
 
             }
             return doc.DocumentNode.OuterHtml;
