@@ -196,7 +196,7 @@ namespace Utilities
 			string[] dPair = date.Split(new[] { ' ', '-', '/', ',' }, StringSplitOptions.RemoveEmptyEntries);
 			if (dPair.Count() == 4)
 			{
-				var text = string.Format("{0} {1} {2}", dPair[0], dPair[2], dPair[3]);
+				var text = string.Format("{0} {1} {2}", dPair[1], dPair[2], dPair[3]);
 				return DateTime.Parse(text);
 			}
 			else
