@@ -153,7 +153,9 @@ namespace Taltevo.CommonTypes
         [EnumMember]
         [Description("None")]
         None = 100,
+        [EnumMember]
         StoreCollection = 102,
+        [EnumMember]
         DispatchLater = 101,
     }
 
@@ -288,6 +290,7 @@ namespace Taltevo.CommonTypes
         [EnumMember]
         [Description("(*.rtf) Rich Text Document")]
         RTF = 8,
+        [EnumMember]
         SebPdf = 9
     }
 
@@ -335,11 +338,17 @@ namespace Taltevo.CommonTypes
     [DataContract(Namespace = "http://www.zenmeto.com")]
     public enum FeatureAccessType : short //The type of access rights that can be given
     {
+        [EnumMember]
         None = 0,
+        [EnumMember]
         View = 1 << 1,
+        [EnumMember]
         Modify = 1 << 2,
+        [EnumMember]
         Add = 1 << 3,
+        [EnumMember]
         Delete = 1 << 4,
+        [EnumMember]
         All = 1 << 5
     }
 
@@ -398,10 +407,15 @@ namespace Taltevo.CommonTypes
     [DataContract(Namespace = "http://www.zenmeto.com")]
     public enum InstrumentCategory : short
     {
+        [EnumMember]
         Local = 1,
+        [EnumMember]
         OutStation = 2,
+        [EnumMember]
         AtPar = 3,
+        [EnumMember]
         Self = 4,
+        [EnumMember]
         Others = 5,
     }
 
@@ -409,12 +423,19 @@ namespace Taltevo.CommonTypes
     [DataContract]
     public enum InvoiceType
     {
+        [EnumMember]
         AgentGovtCreditSales = 1,
+        [EnumMember]
         CustomerCreditSales,
+        [EnumMember]
         CounterSales,
+        [EnumMember]
         News,
+        [EnumMember]
         App,
+        [EnumMember]
         Hall,
+        [EnumMember]
         Amazon,
     }
 
@@ -795,12 +816,19 @@ namespace Taltevo.CommonTypes
     [DataContract(Namespace = "http://www.zenmeto.com")]
     public enum MailPriority : short
     {
+        [EnumMember]
         AppAlarm = 1,
+        [EnumMember]
         PaymentBill,
+        [EnumMember]
         Registration,
+        [EnumMember]
         Sale,
+        [EnumMember]
         Renewal = 4,
+        [EnumMember]
         AdCampaign = 5,
+        [EnumMember]
         Normal
     }
 
