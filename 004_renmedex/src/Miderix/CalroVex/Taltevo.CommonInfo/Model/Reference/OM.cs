@@ -170,6 +170,7 @@ namespace OMTypes
             {
                 return MakeKey(this.Number, this.Dated);
             }
+            private set { }
         }
 
         public static string MakeKey(string om, DateTime date)
