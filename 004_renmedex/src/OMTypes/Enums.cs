@@ -70,21 +70,34 @@ namespace OMTypes
         [Description("Cloudbooks")]
         Cloudbooks = 10,
         // Entities named by the parts and not listed above
+        [EnumMember]
         [Description("Acts")]
         Act = 11,
+        [EnumMember]
         Article = 12,
+        [EnumMember]
         Circular = 13,
+        [EnumMember]
         CircularNotification = 14,
+        [EnumMember]
         Content = 15,
+        [EnumMember]
         [Description("GOI Decisions")]
         GSR = 16,
+        [EnumMember]
         ImportantFAQ = 17,
+        [EnumMember]
         [Description("Notifications")]
         Notification = 18,
+        [EnumMember]
         OldModelQuestion = 19,
+        [EnumMember]
         Patch = 20,
+        [EnumMember]
         QRConsumerUpdate = 21,
+        [EnumMember]
         Subject = 22,
+        [EnumMember]
         Tweet = 23
     }
     [DataContract]
@@ -131,35 +144,54 @@ namespace OMTypes
         [Description("TBL")]
         Table = 'T',
         // Rule types named by the parts and not listed above
+        [EnumMember]
         [Description("ACT")]
         Act = 'a',
+        [EnumMember]
         [Description("ACTRULE")]
         ActRule = 'b',
+        [EnumMember]
         [Description("ACTDONE")]
         ActDone = 'c',
+        [EnumMember]
         [Description("ACTUPD")]
         ActUpdate = 'd',
+        [EnumMember]
         [Description("ACT1956")]
         Act1956_57_58_66 = 'e',
+        [EnumMember]
         [Description("SM")]
         SM = 'm',
+        [EnumMember]
         [Description("STD")]
         Std = 's',
+        [EnumMember]
         [Description("RC")]
         RuleContent = 'r',
+        [EnumMember]
         [Description("W13")]
         Content_Write_W13 = 'w',
+        [EnumMember]
         [Description("ALL")]
         All = '*',
+        [EnumMember]
         [Description("ANY")]
         Any = '?',
+        [EnumMember]
         Attachments = 'h',
+        [EnumMember]
         Audit = 'u',
+        [EnumMember]
         Calculator = 'k',
+        [EnumMember]
         Image = 'g',
+        [EnumMember]
         Recommend = 'n',
+        [EnumMember]
         ShelfLife = 'l',
+        [EnumMember]
         Slideshow = 'o',
+        [EnumMember]
         ZipUnzip = 'z'
     }
 
