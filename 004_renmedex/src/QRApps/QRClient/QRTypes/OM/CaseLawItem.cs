@@ -75,6 +75,7 @@ namespace OMTypes
         public Int16? ANI { get; set; }
         [DataMember]
         public Int16? ANYear { get; set; }
+        [DataMember]
         public DateTime FileTimeUtc { get; set; }
         [DataMember]
         public DateTime? Dated { get; set; }
