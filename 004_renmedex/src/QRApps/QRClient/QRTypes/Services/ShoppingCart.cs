@@ -52,6 +52,7 @@ namespace QRModels.Services
             BillingInfoJSON = cart.BillingInfoJSON;
             Gateway = cart.Gateway;
             PaymentRefNumber = cart.PaymentRefNumber;
+            CustName = cart.CustName;
             FulfilledbyTaltevo = cart.FulfilledbyTaltevo;
             Tag = cart.Tag;
         }
