@@ -25,6 +25,7 @@ namespace QRTypes
         [Description("Assigned")]
         AssignedForReply = 6,
         // A status the pages name and the enum did not have
+        [EnumMember]
         ReadyForCustomerReply = 7
     }
 }
