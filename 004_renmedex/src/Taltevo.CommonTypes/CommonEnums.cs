@@ -178,6 +178,7 @@ namespace Taltevo.CommonTypes {
         Consultation = 12,
         [EnumMember]
         InAppConsumable = 14,
+        [EnumMember]
         Software = 15
     }
 
