@@ -29,7 +29,7 @@ namespace Taltevo.CommonTypes
         public bool IsBankMode { get { return PaymentModes.BankModes.Contains(this.Mode); } }
         
         [DataMember]
-        public bool HasDepositBank { get { return !this.DepositBankID.HasValue || this.DepositBankID != 4; } }
+        public bool HasDepositBank { get { return this.DepositBankID.HasValue && this.DepositBankID != 4; } }
 
         public bool IsCashOnDelivery { get { return this.Mode == PaymentMode.CashOnDelivery; } }
 
