@@ -37,7 +37,7 @@ namespace Taltevo.CommonTypes
             this.UOMType = item.UOMType;
             this.Rate = item.Rate;
             this.Price = item.Price;
-            this.MRP = item.Price;
+            this.MRP = item.MRP;
             this.OfferPrice = item.OfferExpiryDate == null || item.OfferExpiryDate.Value.Date < DateTime.Now.Date ? decimal.Zero : item.OfferPrice.GetValueOrDefault();
             this.Discount = OfferPrice != null && OfferPrice != decimal.Zero ? Price - OfferPrice : 0;
             this.OfferName = item.OfferName;
