@@ -116,8 +116,11 @@ namespace Taltevo.CommonTypes
 		[EnumMember]
 		[Description("Pending Dealer Confirmation")]
 		PendingDealerConfirmation = 12,
+        [EnumMember]
         Delivered = 13,
+        [EnumMember]
         Completed = 14,
+        [EnumMember]
         Closed = 15
     }
 
