@@ -65,6 +65,7 @@ namespace Taltevo.CommonTypes
             get
             {
                 if (this._totalDiscount.HasValue) return this._totalDiscount.Value;
+                if (this.AmountInfo == null) return 0m;
 
                 this._totalDiscount = this.AmountInfo.Discounts.Sum(d => d.Amount);
                 return this._totalDiscount.Value;
@@ -82,6 +83,7 @@ namespace Taltevo.CommonTypes
             get
             {
                 if (this._totalFreightDiscount.HasValue) return this._totalFreightDiscount.Value;
+                if (this.AmountInfo == null) return 0m;
 
                 this._totalFreightDiscount = this.AmountInfo.Discounts.Where(d => d.DiscountType == DiscountType.FreightDiscount).Sum(d => d.Amount);
                 return this._totalFreightDiscount.Value;
