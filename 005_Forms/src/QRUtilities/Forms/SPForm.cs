@@ -125,7 +125,7 @@ namespace Utilities
         {
             var field = Template.Root.Element(Ns + "fields")
                                      .Elements()
-                                     .Where(f => f.Attribute("name")?.Value == fieldName.ToLower()).Single();
+                                     .Where(f => f.Attribute("name")?.Value == fieldName).Single();
             var title = field.Attribute("title");
             var values = field.Attribute("values");
             var maxLen = field.Attribute("max-length");
@@ -159,8 +159,8 @@ namespace Utilities
 
             var ff = new FormField(this)
             {
-                Title = title.Value ?? string.Empty,
-                IsRequired = (IsExpression(isRequired) ? false : bool.Parse(req.Value?.ToLower())),
+                Title = title?.Value ?? string.Empty,
+                IsRequired = (IsExpression(isRequired) ? false : (req == null || bool.Parse(req.Value.ToLower()))),
                 IsRequiredExpression = isRequired,
                 Name = field.Attribute("name").Value,
                 FieldType = type,
@@ -190,6 +190,11 @@ namespace Utilities
         public void SetFields(IList<FormField> fields)
         {
             _fields = new List<FormField>(fields);
+            foreach (var f in _fields)
+            {
+                f.PropertyChanged -= Ff_PropertyChanged;
+                f.PropertyChanged += Ff_PropertyChanged;
+            }
         }
 
         public FormField AddField(string name, string title, FieldType fType = FieldType.Text)
@@ -198,6 +203,7 @@ namespace Utilities
 
             var ff = new FormField(name, title, this) { IsPrivate = true, FieldType = fType };
             _fields.Add(ff);
+            ff.PropertyChanged += Ff_PropertyChanged;
             return ff;
         }
 
@@ -221,7 +227,7 @@ namespace Utilities
 
             Template = XDocument.Parse(template);
             Template.Root.Attribute("title").Value = Title;
-            Template.Root.Attribute("key").Value = Title;
+            Template.Root.Attribute("key").Value = Key;
 
             var fields = Template.Root.Element(Ns + "fields");
             foreach (var ff in Fields)
@@ -292,9 +298,10 @@ namespace Utilities
                 {
                     if (_validValues == null && !string.IsNullOrEmpty(ValidValuesExpression))
                     {
-                        var rx = Form.Evaluate(ValidValuesExpression).value as List<string>;
+                        var ev = Form.Evaluate(ValidValuesExpression).value;
+                        var rx = ev is string ? null : ev as IEnumerable;
                         if (rx != null)
-                            _validValues = rx.Select(Convert).ToList();
+                            _validValues = rx.Cast<object>().Select(o => Convert(o?.ToString())).ToList();
                     }
 
                     return _validValues ?? (ValidValuesExpression?.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries)?.Select(v => Convert(v.ToString())).ToList() ?? new List<object>());
@@ -563,14 +570,14 @@ namespace Utilities
                     new XAttribute("default", string.IsNullOrEmpty(DefaultValueExpression) ?string.Empty : DefaultValueExpression),
                     new XAttribute("integer", !IsInteger ? string.Empty : "true"),
                     new XAttribute("group",Group?.ToString()??string.Empty),
-                    new XAttribute("Placeholder",PlaceholderText==null?string.Empty:PlaceholderText),
+                    new XAttribute("placeholder",PlaceholderText==null?string.Empty:PlaceholderText),
                     new XAttribute("mask",Mask==null?string.Empty:Mask),
-                    new XAttribute("error-text","Invalid value for "+Name),
+                    new XAttribute("error-text",ValidationErrorText ?? ("Invalid value for "+Name)),
                     new XAttribute("validation-rule",ValidationRule?.ToString()??string.Empty),
                     new XAttribute("eval",Eval?.ToString()??string.Empty),
                     new XAttribute("null-value-display",NullValueDisplay != null ? NullValueDisplay : string.Empty),
-                    new XAttribute("min-value",MinValue?.ToString()??string.Empty),
-                    new XAttribute("max-value",MaxValue?.ToString()??string.Empty),
+                    new XAttribute("min-value",(MinValue as DateTime?)?.ToString("dd-MM-yyyy") ?? MinValue?.ToString()??string.Empty),
+                    new XAttribute("max-value",(MaxValue as DateTime?)?.ToString("dd-MM-yyyy") ?? MaxValue?.ToString()??string.Empty),
                     new XAttribute("format",DisplayFormat??string.Empty),
                     new XAttribute("private",!IsPrivate? string.Empty : "true"),
                 };
@@ -626,10 +633,11 @@ namespace Utilities
                 if (!string.IsNullOrEmpty(ValidValuesExpression))
                 {
                     var oldVal = _validValues;
-                    var newVal = Form.Evaluate(ValidValuesExpression, oldVal, typeof(List<string>)).value as List<string>;
+                    var ev = Form.Evaluate(ValidValuesExpression, oldVal, typeof(List<string>)).value;
+                    var newVal = ev is string ? null : (ev as IEnumerable)?.Cast<object>().Select(o => o?.ToString()).ToList();
                     if (newVal != null)
                     {
-                        if (_validValues?.Select(v => v.ToString()).Except(newVal).Any() ?? false)
+                        if (_validValues == null || _validValues.Select(v => v?.ToString()).Except(newVal).Any() || newVal.Except(_validValues.Select(v => v?.ToString())).Any())
                         {
                             _validValues = newVal.Select(v => Convert(v)).ToList();
                             changes.Add(nameof(ValidValues));
