@@ -38,7 +38,7 @@ namespace QRModels.ViewModels
         public string ShippingAddress => this.Model.ShippingAddress.ToMultiLine("<br/>");
 
         public IList<PaySummary> PaymentSummary
-            => this.Model.Receipt?.AmountInfo.ToSummary() ?? new List<PaySummary>();
+            => this.Model.Receipt?.AmountInfo?.ToSummary() ?? new List<PaySummary>();
 
         public string DispatchDueDate => this.Model.DispatchedDueDate?.ToString("dd-MMM-yyyy");
 
