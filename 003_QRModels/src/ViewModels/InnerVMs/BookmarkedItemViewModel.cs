@@ -33,7 +33,8 @@ namespace ObvoRio.ViewModels
 
         public override async Task<IList<ForumInfoViewModel>> GetRelatedQueries()
         {
-            return (await innerVM?.GetRelatedQueries()) ?? new List<ForumInfoViewModel>();
+            var task = innerVM?.GetRelatedQueries();
+            return (task == null ? null : await task) ?? new List<ForumInfoViewModel>();
         }
 
         public string Subject => innerVM?.Subject;
