@@ -235,7 +235,7 @@ namespace QRMobile.Views
 
         private void OnCurrencyClicked(object sender, EventArgs e)
         {
-            var q = VM.Questions.FirstOrDefault(x => MCQManager.Instance.IsFavourite(x.Model.PID.Value) && x.QNo > this.Current.QNo);
+            var q = VM.Questions.FirstOrDefault(x => x.Model.PID.HasValue && MCQManager.Instance.IsFavourite(x.Model.PID.Value) && x.QNo > this.Current.QNo);
 
             if (q != null)
             {
