@@ -1,3 +1,7 @@
+using HydraLib;
+using QRMobile.Controllers;
+using QRMobile.ViewModels;
+using Serilog;
 using OMTypes;
 using QRMobile.Infrastructure;
 using Taltevo.CommonTypes;
