@@ -96,27 +96,23 @@ namespace ObvoRio.VMImplememtation
 
         public async Task<object> Choose(string title, IEnumerable<object> models)
         {
-            object result = null;
             var tcs = new TaskCompletionSource<object>();
             await Xamarin.Essentials.MainThread.InvokeOnMainThreadAsync(async () =>
             {
                 Action<object> response = async (choice) =>
                 {
-                    result = choice;
                     await Xamarin.Forms.Shell.Current.Navigation.PopModalAsync();
                     tcs.TrySetResult(choice);
                 };
                 Action cancel = async () =>
                 {
-                    result = null;
                     await Xamarin.Forms.Shell.Current.Navigation.PopModalAsync();
                     tcs.TrySetResult(null);
                 };
                 var vm = new QRMobile.Views.ChoicePickerPage(title, models, response, cancel);
                 await Xamarin.Forms.Shell.Current.Navigation.PushModalAsync(vm);
             });
-            result = await tcs.Task;
-            return result;
+            return await tcs.Task;
         }
     }
 }
