@@ -292,16 +292,18 @@ namespace Utilities
                 get { return _validValuesExpression; }
                 set { _validValuesExpression = value; RaisePropertyChanged(); }
             }
+            /// <summary>An evaluated valid-values expression as text values (a list or an array); null for plain text.</summary>
+            static List<string> AsValueList(object evaluated) => evaluated is string ? null : (evaluated as IEnumerable)?.Cast<object>().Select(o => o?.ToString()).ToList();
+
             public IList<object> ValidValues
             {
                 get
                 {
                     if (_validValues == null && !string.IsNullOrEmpty(ValidValuesExpression))
                     {
-                        var ev = Form.Evaluate(ValidValuesExpression).value;
-                        var rx = ev is string ? null : ev as IEnumerable;
+                        var rx = AsValueList(Form.Evaluate(ValidValuesExpression).value);
                         if (rx != null)
-                            _validValues = rx.Cast<object>().Select(o => Convert(o?.ToString())).ToList();
+                            _validValues = rx.Select(Convert).ToList();
                     }
 
                     return _validValues ?? (ValidValuesExpression?.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries)?.Select(v => Convert(v.ToString())).ToList() ?? new List<object>());
@@ -633,8 +635,7 @@ namespace Utilities
                 if (!string.IsNullOrEmpty(ValidValuesExpression))
                 {
                     var oldVal = _validValues;
-                    var ev = Form.Evaluate(ValidValuesExpression, oldVal, typeof(List<string>)).value;
-                    var newVal = ev is string ? null : (ev as IEnumerable)?.Cast<object>().Select(o => o?.ToString()).ToList();
+                    var newVal = AsValueList(Form.Evaluate(ValidValuesExpression, oldVal, typeof(List<string>)).value);
                     if (newVal != null)
                     {
                         if (_validValues == null || _validValues.Select(v => v?.ToString()).Except(newVal).Any() || newVal.Except(_validValues.Select(v => v?.ToString())).Any())
