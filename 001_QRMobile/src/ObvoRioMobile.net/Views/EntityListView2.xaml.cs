@@ -233,7 +233,7 @@ namespace QRMobile.Views
                 else
                 {
                     IsBusy = true;
-                    await MainThread.InvokeOnMainThreadAsync(() => EntityContent.Show(vm));
+                    await EntityContent.Show(vm);
                 }
             }
             catch (Exception ex)
